@@ -1,0 +1,7 @@
+[System.Serializable]
+public class MultiplayerRacer
+{
+    public string id;
+    public string name;
+    public string carId;
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class ResultsRacer : MonoBehaviour {
+
+	void Start () {
+	
+	}
+	
+	void Update () {
+	
+	}
+}

@@ -1,0 +1,17 @@
+using UnityEngine;
+
+
+
+public class ReturnAskPlayerBox : MonoBehaviour
+{
+
+    void Start()
+    {
+	
+    }
+	
+    void Update()
+    {
+	
+    }
+}

@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class TSVFileMetadata
+{
+	public DateTime? updatedTime;
+}

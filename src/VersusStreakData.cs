@@ -1,0 +1,9 @@
+using System;
+
+
+[Serializable]
+public class VersusStreakData
+{
+    public int tier;
+    public int[] rewards;
+}

@@ -1,0 +1,9 @@
+using System;
+
+[Serializable]
+public class VersusVisibilityData
+{
+    public int tier;
+
+    public int reqRace;
+}
