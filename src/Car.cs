@@ -282,7 +282,10 @@ public class Car
     car.input = input.Clone();
     if(isAiEnabled) {
       car.ai = ai.Clone();
+      car.ai.car = car;
     }
+    car.gearShifts = (ShiftType?[])gearShifts.Clone();
+    car.inputFrames = new List<CarInputFrame>(inputFrames);
     car.engine = engine.Clone();
     car.engine.input = car.input;
     car.engine.car = car;

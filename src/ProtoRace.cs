@@ -5,7 +5,6 @@ using System;
 using Random = UnityEngine.Random;
 using ZFix=EvviVanFPLib.Fix;
 
-using FInt     = EvviVanFPLib.Fix;
 using FFloat   = EvviVanFPLib.FFloat;
 using FLong    = EvviVanFPLib.FLong;
 using FVector2 = EvviVanFPLib.FVector2;
