@@ -1,0 +1,8 @@
+namespace Extensions.Printables
+{
+    public enum PrintDir
+    {
+        Horizontal,
+        Vertical
+    }
+}
