@@ -166,6 +166,7 @@ public class GameSimulatorGUI : MonoBehaviour
                 result.lateStartHalfMaxUpgradesTime + "\n";
 
         }
+        Debug.Log(log);
     }
 
     /// <summary>

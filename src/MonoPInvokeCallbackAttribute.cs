@@ -1,8 +1,11 @@
 using System;
 
-public sealed class MonoPInvokeCallbackAttribute : Attribute
+namespace AOT
 {
-	public MonoPInvokeCallbackAttribute(Type type)
+	public sealed class MonoPInvokeCallbackAttribute : Attribute
 	{
+		public MonoPInvokeCallbackAttribute(Type type)
+		{
+		}
 	}
 }

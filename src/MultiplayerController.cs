@@ -178,7 +178,7 @@ public class MultiplayerController : MonoBehaviour
 
 		instance = mp;
 
-		instance.StartCoroutine(instance.InitInternalCor);
+		instance.StartCoroutine(instance.InitInternalCor());
 	}
 
 	bool IsMultiplayerAvailable()
@@ -190,14 +190,14 @@ public class MultiplayerController : MonoBehaviour
 	{
 		if (IsMultiplayerAvailable())
 		{
-			yield return StartCoroutine(GetMultiplayerSetverStatus);
+			yield return StartCoroutine(GetMultiplayerSetverStatus());
 		}
 		else
 		{
 			multiplayerEnabled = false;
 		}
 
-		yield return StartCoroutine(ContinueLoad);
+		yield return StartCoroutine(ContinueLoad());
 	}
 
 	IEnumerator GetMultiplayerSetverStatus()
@@ -856,7 +856,7 @@ public class MultiplayerController : MonoBehaviour
 
 	void DebugLoadLeaderboards()
 	{
-		StartCoroutine(DebugLoadLd);
+		StartCoroutine(DebugLoadLd());
 	}
 
 	IEnumerator DebugLoadLd()

@@ -15,7 +15,7 @@ public class MultiplayerDataRefresher : MonoBehaviour {
 
 	public void StartRefreshCheck() {
 		if (instance == false) { Init(); }
-		StartCoroutine(StartRefreshCor);
+		StartCoroutine(StartRefreshCor());
 	}
 
 	IEnumerator StartRefreshCor() {
@@ -33,7 +33,7 @@ public class MultiplayerDataRefresher : MonoBehaviour {
 
 	public void RankingRefresh() {
 		if (instance == false) { Init(); }
-		StartCoroutine(RankingRefreshCor);
+		StartCoroutine(RankingRefreshCor());
 	}
 
 	IEnumerator RankingRefreshCor() {
