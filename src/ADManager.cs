@@ -4,6 +4,7 @@ public class ADManager : MonoBehaviour {
 
 	public static ADManager Instance = new ADManager ();
 	public ADManager InterFace;
+	public static ADManager a { get { return Instance; } }
 
 	/// <summary>
 	///     general tapjoy void, none params

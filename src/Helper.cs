@@ -189,7 +189,7 @@ public static class Helper
     /// Reads alternating keys and values: "a,1,b,2,a,3" gives {a:1, b:2}. A trailing key without a
     /// value is dropped, and a duplicate key keeps its first value.
     /// </summary>
-    public static Dictionary<string, string> ParseStringToDictionary(string parsableString, char delimiter)
+    public static Dictionary<string, string> ParseStringToDictionary(this string parsableString, char delimiter = '|')
     {
         Dictionary<string, string> dict = new Dictionary<string, string>();
 
@@ -211,7 +211,7 @@ public static class Helper
     /// <summary>
     /// Writes key, separator, value, separator for every entry before the final RemoveLast call.
     /// </summary>
-    public static string DictionaryToString<T>(Dictionary<string, T> dict, char separator)
+    public static string DictionaryToString<T>(this Dictionary<string, T> dict, char separator = '|')
     {
         StringBuilder sb = new StringBuilder();
         foreach (KeyValuePair<string, T> kvp in dict)

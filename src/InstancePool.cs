@@ -3,6 +3,7 @@
  * the pool and parented under the anchor, which defaults to this transform. When the pool is
  * empty, both getters create an item on demand.
  */
+using System.Collections.Generic;
 using UnityEngine;
 
 public class InstancePool : Pool {

@@ -56,7 +56,7 @@ public class MainPane : Pane
             char_popup.Init(() => { PlayerData.RefillFuel(); });
             char_popup.SetPic("agent");
             char_popup.SetBody("popup_free_refill");
-            char_popup.SetButtons(new PopupButtonParams(PopupButton.Variant.Orange, () => { PlayerData.RefillFuel(); }));
+            char_popup.SetButtons(new PopupButtonParams(PopupButton.Variant.Orange, () => { PlayerData.RefillFuel(); }, true, "popup_ok"));
 
         }
         else if (PlayerData.Fuel != 0 && DailyManager.Instance.CooldownSeconds <= 0)
@@ -73,7 +73,7 @@ public class MainPane : Pane
                     char_popup.Init(MenuControl.instance.starterPackWindow.ShowForCurrent);
                     char_popup.SetBody("starter_pack_changed");
                     char_popup.SetPic("seller");
-                    char_popup.SetButtons(new PopupButtonParams(PopupButton.Variant.Orange, MenuControl.instance.starterPackWindow.ShowForCurrent));
+                    char_popup.SetButtons(new PopupButtonParams(PopupButton.Variant.Orange, MenuControl.instance.starterPackWindow.ShowForCurrent, true, "popup_ok"));
 
                     PromotionManager.Instance.ResetStarterPackCounter();
                     showed_starter_pack_first = true;
@@ -99,7 +99,7 @@ public class MainPane : Pane
                     char_popup.Init(MenuControl.instance.starterPackWindow.ShowForCurrent);
                     char_popup.SetBody("starter_pack_changed");
                     char_popup.SetPic("seller");
-                    char_popup.SetButtons(new PopupButtonParams(PopupButton.Variant.Orange, MenuControl.instance.starterPackWindow.ShowForCurrent));
+                    char_popup.SetButtons(new PopupButtonParams(PopupButton.Variant.Orange, MenuControl.instance.starterPackWindow.ShowForCurrent, true, "popup_ok"));
 
                 }
                 else if (PromotionManager.Instance.SecondsUntilCurrentPackEnd < 0)

@@ -57,7 +57,7 @@ public class RaceLoader : MonoBehaviour
 
     private void Start()
     {
-        watchdog = CreationHelper.SpawnScriptInstance<DebugLoaderWatchdog>();
+        watchdog = CreationHelper.SpawnScriptInstance<DebugLoaderWatchdog>(null);
         watchdog.name = "WD" + Time.time;
         Setup();
 

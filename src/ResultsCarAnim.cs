@@ -77,7 +77,7 @@ public class ResultsCarAnim : MonoBehaviour
         }
 
         CarModel carModel = CarModel.Spawn (carData.modelId);
-        carModel.Setup (descriptor, isPlayerModel: false);
+        carModel.Setup (descriptor, withAnims: false);
         carModel.transform.parent = spawnPoint;
         carModel.transform.ResetLocal ();
         carModel.SetPlate (carData.tier);

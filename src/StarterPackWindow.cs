@@ -1,4 +1,5 @@
 using System;
+using Data.Utils;
 using MIVEFEN.Localization;
 using UnityEngine;
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using MIVEFEN.PlayFabPhotonPlugin;
+using Extensions.Printables;
 
 public class VersusReplayRequester : MonoBehaviour
 {

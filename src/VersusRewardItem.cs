@@ -30,6 +30,30 @@ public class VersusRewardItem : MonoBehaviour
         }
     }
 
+    public void AnimateShowCheckmark(float duration)
+    {
+        KillTween();
+        checkmark.gameObject.SetActive(true);
+        checkmark.SetSpriteAlpha(0);
+        tweener = DOTween.To(a => checkmark.SetSpriteAlpha(a), 0f, 1f, duration);
+    }
+
+    public void AnimateHidePadlock(float duration)
+    {
+        KillTween();
+        tweener = DOTween.To(a => padlock.SetSpriteAlpha(a), 1f, 0f, duration)
+            .OnComplete(() => padlock.gameObject.SetActive(false));
+    }
+
+    private void KillTween()
+    {
+        if (tweener != null)
+        {
+            tweener.Kill();
+            tweener = null;
+        }
+    }
+
     public void SetActive(bool active)
     {
         gameObject.SetActive(active);

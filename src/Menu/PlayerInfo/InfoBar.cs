@@ -99,7 +99,7 @@ namespace Menu.PlayerInfo
             carDisplay.SetCar(car);
         }
 
-        public void SetPlayerCar(PlayerCar car)
+        public void SetPlayerCar(global::PlayerCar car)
         {
             carDisplay.SetPlayerCar(car);
         }

@@ -2,16 +2,6 @@ using System;
 
 namespace MIVEFEN.Rater.Controller
 {
-    public enum ConditionOperator
-    {
-        Equal,
-        NotEqual,
-        LessThan,
-        LEqualThan,
-        GreaterThan,
-        GEqualThan
-    }
-
     public class Condition<T> : ICondition where T : struct, IComparable<T>
     {
         public Func<T> targetValueGetter;

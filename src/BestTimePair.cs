@@ -1,0 +1,1 @@
+// claimed by h5 (in progress)

@@ -1,0 +1,4 @@
+public static class DebugLangButtons
+{
+	public static bool show = true;
+}

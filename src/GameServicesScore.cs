@@ -1,0 +1,5 @@
+public class GameServicesScore
+{
+    public string userId;
+    public int rank;
+}

@@ -1,0 +1,6 @@
+using System.Text;
+
+public interface IAppendable
+{
+    StringBuilder AppendTo(StringBuilder builder);
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace MIVEFEN.LitJson
+{
+    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
+    public class JsonIncludeAttribute : Attribute
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace MIVEFEN.PlayFabPhotonPlugin
+{
+    public interface AccountInfo
+    {
+        AccountType Type { get; }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace MIVEFEN.PlayFabPhotonPlugin
+{
+    [Serializable]
+    public struct ArchivePlayer
+    {
+        public string PlayerId;
+        public int Value;
+    }
+}

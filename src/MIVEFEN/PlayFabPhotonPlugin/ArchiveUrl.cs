@@ -1,0 +1,11 @@
+using System;
+
+namespace MIVEFEN.PlayFabPhotonPlugin
+{
+    [Serializable]
+    public struct ArchiveUrl
+    {
+        public int iteration;
+        public string url;
+    }
+}

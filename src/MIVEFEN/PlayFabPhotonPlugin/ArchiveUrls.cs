@@ -1,0 +1,10 @@
+using System;
+
+namespace MIVEFEN.PlayFabPhotonPlugin
+{
+    [Serializable]
+    public struct ArchiveUrls
+    {
+        public ArchiveUrl[] urls;
+    }
+}

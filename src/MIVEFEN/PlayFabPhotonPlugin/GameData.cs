@@ -1,0 +1,11 @@
+using System;
+
+namespace MIVEFEN.PlayFabPhotonPlugin
+{
+    [Serializable]
+    public struct GameData
+    {
+        public string game;
+        public int power;
+    }
+}

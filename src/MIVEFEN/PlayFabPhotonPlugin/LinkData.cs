@@ -1,0 +1,7 @@
+namespace MIVEFEN.PlayFabPhotonPlugin
+{
+    public interface LinkData
+    {
+        AccountType Type { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace MIVEFEN.PlayFabPhotonPlugin
+{
+    public interface LoginData
+    {
+        AccountType Type { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace MIVEFEN.PlayFabPhotonPlugin
+{
+    public enum PhpActionType
+    {
+        ArchiveLeaderboards
+    }
+}

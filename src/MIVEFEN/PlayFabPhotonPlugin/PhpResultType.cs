@@ -1,0 +1,8 @@
+namespace MIVEFEN.PlayFabPhotonPlugin
+{
+    public enum PhpResultType
+    {
+        Success,
+        ConnectionFailed
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace MIVEFEN.PlayFabPhotonPlugin
+{
+    [Serializable]
+    public struct PlayerGameData
+    {
+        public string game;
+        public PlayerData playerData;
+    }
+}

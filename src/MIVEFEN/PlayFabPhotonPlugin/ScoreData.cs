@@ -1,0 +1,11 @@
+using System;
+
+namespace MIVEFEN.PlayFabPhotonPlugin
+{
+    [Serializable]
+    public struct ScoreData
+    {
+        public int score;
+        public int tier;
+    }
+}

@@ -1,0 +1,10 @@
+namespace MIVEFEN.PlayFabPhotonPlugin
+{
+    public struct TwitchLoginData : LoginData
+    {
+        public AccountType Type
+        {
+            get { return AccountType.Twitch; }
+        }
+    }
+}

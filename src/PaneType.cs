@@ -1,0 +1,20 @@
+public enum PaneType
+{
+	Main,
+	CarShop,
+	Options,
+	Profile,
+	Garage,
+	Map,
+	Mechanic,
+	Shop,
+	Upgrades,
+	Customize,
+	Results,
+	Daily,
+	BossCar,
+	SocialRewards,
+	Versus,
+	DailyRewards,
+	DailyTasks
+}
