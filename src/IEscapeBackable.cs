@@ -1,1 +1,4 @@
-public interface IEscapeBackable { }
+public interface IEscapeBackable
+{
+    void EscapeButtonAction();
+}

@@ -646,7 +646,7 @@ public class SocialMedia : MonoBehaviour
 		instance.afterSignAction = null;
 	}
 
-	public static void LoginToFb(Action afterSignInAction)
+	public static void LoginToFb(Action afterSignInAction = null)
 	{
 		instance.isFbLoggingIn = true;
 		instance.afterSignAction = afterSignInAction;

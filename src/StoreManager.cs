@@ -9,6 +9,7 @@
  * loads it first.
  */
 using System;
+using Billing;
 using UnityEngine;
 using System.Globalization;
 using UnityEngine.SceneManagement;
@@ -83,12 +84,40 @@ public class StoreManager : MonoSingleton<StoreManager>
         if (!listeningToEvents)
         {
             listeningToEvents = true;
+            AppStore.PurchaseSucceeded += PurchaseSucceeded;
+            AppStore.PurchaseFailed += PurchaseFailed;
+            AppStore.PurchasesRestored += PurchasesRestored;
         }
     }
 
     private void DeregisterEvents()
     {
         listeningToEvents = false;
+        AppStore.PurchaseSucceeded -= PurchaseSucceeded;
+        AppStore.PurchaseFailed -= PurchaseFailed;
+        AppStore.PurchasesRestored -= PurchasesRestored;
+    }
+
+    private void PurchaseSucceeded(string id, string receipt)
+    {
+        AwardItem(id, receipt);
+    }
+
+    private void PurchaseFailed(string id, string reason)
+    {
+        Debug.Log(GetTag() + "Purchase of " + id + " failed: " + reason);
+    }
+
+    /// <summary>
+    /// Past purchases are awarded in restore mode, which ends once they have all been granted.
+    /// </summary>
+    private void PurchasesRestored(string[] ids)
+    {
+        foreach (string id in ids)
+        {
+            AwardItem(id);
+        }
+        isBeingRestored = false;
     }
 
     /// <summary>
@@ -101,6 +130,7 @@ public class StoreManager : MonoSingleton<StoreManager>
 
     public void InitPurchases()
     {
+        AppStore.Initialize(Array.ConvertAll(GameData.instance.shopData.iaps, iap => iap.id));
         isReady = true;
     }
 
@@ -111,7 +141,8 @@ public class StoreManager : MonoSingleton<StoreManager>
     }
 
     /// <summary>
-    /// Logs and, when isReady, reports the attempt to analytics; granting goes through AwardItem.
+    /// Logs and, when isReady, reports the attempt to analytics and asks the app store; its answer
+    /// reaches AwardItem through PurchaseSucceeded.
     /// </summary>
     public void PurchaseItem(string itemId)
     {
@@ -120,6 +151,7 @@ public class StoreManager : MonoSingleton<StoreManager>
         {
             Debug.Log("isReady");
             ReportIAPAttemptToAnalytics(itemId);
+            AppStore.Purchase(itemId);
         }
     }
 
@@ -380,14 +412,15 @@ public class StoreManager : MonoSingleton<StoreManager>
     }
 
     /// <summary>
-    /// Restore mode is kept only on iPhone and macOS players; on other platforms the flag is set
-    /// and cleared within the same call.
+    /// The store's past purchases are awarded in restore mode, which PurchasesRestored ends; on
+    /// platforms other than iPhone and macOS the flag is also cleared within the same call.
     /// </summary>
     public void RestorePurchases()
     {
         if (IsInitialized())
         {
             isBeingRestored = true;
+            AppStore.RestorePurchases();
             if (Application.platform != RuntimePlatform.IPhonePlayer &&
                     Application.platform != RuntimePlatform.OSXPlayer)
             {
