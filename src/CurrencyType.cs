@@ -1,1 +1,9 @@
-// claimed by h5 (in progress)
+public enum CurrencyType
+{
+    Cash,
+    Soft = Cash,
+    Premium,
+    Versus,
+    Bet,
+    Energy
+}

@@ -1,1 +1,8 @@
-public enum CustomizeTutorialStep { }
+public enum CustomizeTutorialStep
+{
+    Inactive,
+    Started,
+    ChangedColor,
+    ChangedDecal,
+    Finished
+}

@@ -1,1 +1,10 @@
-// claimed by h5 (in progress)
+public enum DailyRewardType
+{
+    CurrencyCash,
+    CurrencyPremium,
+    CurrencyVersus,
+    Part,
+    Schematic,
+    Chest,
+    Car
+}

@@ -1,1 +1,8 @@
-// claimed by h5 (in progress)
+public enum DailyState
+{
+    Inactive,
+    Active,
+    ActiveFailed,
+    Completed,
+    Failed
+}

@@ -1,1 +1,8 @@
-// claimed by h5 (in progress)
+public enum DailyTaskRedir
+{
+    None,
+    Map,
+    Upgrades,
+    Customize,
+    MainMenu
+}

@@ -1,1 +1,7 @@
-// claimed by h5 (in progress)
+public enum DailyTaskReward
+{
+    Soft,
+    Hard,
+    Fuel,
+    Subparts
+}

@@ -1,1 +1,6 @@
-// claimed by h5 (in progress)
+public enum DailyTaskStatus
+{
+    Active,
+    Completed,
+    RewardCollected
+}

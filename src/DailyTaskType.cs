@@ -1,1 +1,13 @@
-// claimed by h5 (in progress)
+public enum DailyTaskType
+{
+    Invalid,
+    AnyRace,
+    QuickRace,
+    VersusRace,
+    SpendFuel,
+    Customize,
+    Upgrade,
+    PerfectStart,
+    PerfectShift,
+    TasksCompleted
+}

@@ -57,8 +57,9 @@ public static class DistributedPrefs
             return;
         }
         Dictionary<string, string> cloud = ReadCloud();
-        string remote;
-        if (cloud == null || cloud.ContainsValue(DeviceId) || !cloud.TryGetValue("Main", out remote) || string.IsNullOrEmpty(remote))
+        string remote, writer;
+        if (cloud == null || (cloud.TryGetValue(DeviceKey, out writer) && writer == DeviceId) ||
+            !cloud.TryGetValue("Main", out remote) || string.IsNullOrEmpty(remote))
         {
             return;
         }

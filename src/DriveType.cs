@@ -1,1 +1,6 @@
-// claimed by h5 (in progress)
+public enum DriveType
+{
+    RWD,
+    FWD,
+    AWD
+}

@@ -1,1 +1,7 @@
-public enum MechanicTutorialStep { }
+public enum MechanicTutorialStep
+{
+    Default,
+    Started,
+    Explained,
+    FreeMechanicUsed
+}

@@ -1,1 +1,6 @@
-// claimed by h5 (in progress)
+using System;
+
+[Serializable]
+public class ProgressableRaceData : RaceData
+{
+}

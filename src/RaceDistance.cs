@@ -1,1 +1,5 @@
-// claimed by h5 (in progress)
+public enum RaceDistance
+{
+    Quarter,
+    Half
+}

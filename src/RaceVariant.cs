@@ -1,1 +1,15 @@
-// claimed by h5 (in progress)
+public enum RaceVariant
+{
+    Normal,
+    Influence,
+    Zone,
+    Boss,
+    Daily,
+    Modified,
+    Limited,
+    Master,
+    Brand,
+    Versus,
+    Tutorial,
+    Debug
+}

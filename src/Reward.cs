@@ -21,13 +21,13 @@ public struct Reward {
 	}
 
 	[DefaultValue(0), XmlAttribute("cash")]
-	public int Cash { get { return cash; } private set { cash = value; } }
+	public int Cash { get { return cash; } set { cash = value; } }
 	[DefaultValue(0), XmlAttribute("premium")]
-	public int PremiumCurrency { get { return premiumCurrency; } private set { premiumCurrency = value; } }
+	public int PremiumCurrency { get { return premiumCurrency; } set { premiumCurrency = value; } }
 	[DefaultValue(0), XmlAttribute("versus")]
-	public int VersusCurrency { get { return versusCurrency; } private set { versusCurrency = value; } }
+	public int VersusCurrency { get { return versusCurrency; } set { versusCurrency = value; } }
 	[DefaultValue(0), XmlAttribute("xp")]
-	public int Xp { get { return xp; } private set { xp = value; } }
+	public int Xp { get { return xp; } set { xp = value; } }
 
 	public int GetCurrency( CurrencyType currency ) {
 		switch ( currency ) {

@@ -1,1 +1,26 @@
-public enum TutorialEvent { }
+public enum TutorialEvent
+{
+    NameChosen,
+    SoloRaceFinished,
+    NitroUsed,
+    InitialOpponentRaceWon,
+    InitialOpponentRaceLost,
+    FinishedRaceAfterRanking,
+    ZoneRaceStarted,
+    ZoneRaceWon,
+    ZoneRaceLost,
+    InfluenceRaceWon,
+    InfluenceRaceLost,
+    BossRaceWon,
+    BossRaceLost,
+    LostARace,
+    FreeMechanicUsed,
+    DailyRaceFinished,
+    UpgradesEntered,
+    UpgradeChanged,
+    UpgradeBought,
+    CustomizeColorChanged,
+    CustomizeDecalChanged,
+    CustomizeDecalBought,
+    CustomizeLeft
+}

@@ -1,1 +1,31 @@
-public enum TutorialStep { }
+public enum TutorialStep
+{
+    Start,
+    ChooseName,
+    SoloRace,
+    InitialOpponentRace,
+    InitialOpponentRaceLost,
+    RankingRoom,
+    ZeroRacesAfterRanking,
+    OneRaceAfterRanking,
+    TwoRacesAfterRanking,
+    BuyCar,
+    BuyCarReceivedMoney,
+    ZoneRace,
+    ZoneRaceExplained,
+    ZoneRaceStarted,
+    ZoneRaceLost,
+    ZoneRaceWon,
+    InfluenceRace,
+    InfluenceRaceExplained,
+    InfluenceRaceWon,
+    BossRace,
+    BossRaceExplained,
+    BossRaceLost,
+    BossRaceWon,
+    VisitMechanic,
+    VisitMechanicExplained,
+    DailyRace,
+    DailyRaceExplained,
+    TutorialFinished
+}

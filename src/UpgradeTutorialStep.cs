@@ -1,1 +1,10 @@
-public enum UpgradeTutorialStep { }
+public enum UpgradeTutorialStep
+{
+    None,
+    NotStartedCompat,
+    Started,
+    Explained,
+    Changed,
+    Upgraded,
+    Finished
+}

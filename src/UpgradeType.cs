@@ -1,1 +1,10 @@
-// claimed by h5 (in progress)
+public enum UpgradeType
+{
+    Engine,
+    Turbo,
+    Intake,
+    Nitro,
+    Body,
+    Tires,
+    Gearbox
+}

@@ -68,6 +68,7 @@ public class ZoneRaceData : RaceData
     public enum Rank
     {
         Rookie,
+        Novice = Rookie,
         Amateur,
         Pro
     }

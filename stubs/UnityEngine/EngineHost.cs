@@ -41,6 +41,7 @@ namespace UnityEngine
             PlayerPrefs.Reload();
             Input.touches = new Touch[0];
             Input.mousePosition = Vector3.zero;
+            Input.keysDown.Clear();
         }
 
         public static void RunFrames(int count, float deltaTime = 1f / 60f) { for (int i = 0; i < count; i++) RunFrame(deltaTime); }
@@ -70,6 +71,7 @@ namespace UnityEngine
                 if (mb.started && mb.Runs) mb.Message("LateUpdate");
             RunCoroutines(true);
             coroutines.RemoveAll(c => c.done);
+            Input.keysDown.Clear();
             foreach (KeyValuePair<Object, float> p in pendingDestroy.ToArray())
                 if (p.Value <= Time.time)
                 {

@@ -1,6 +1,8 @@
 // Stand-in for the Unity engine's Input and GUI (UnityEngine): no touches by default, settable by tests; immediate-mode GUI draws nothing.
 namespace UnityEngine
 {
+    public enum KeyCode { Escape }
+
     public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
     public struct Touch
@@ -17,6 +19,9 @@ namespace UnityEngine
         public static Touch GetTouch(int index) { return touches[index]; }
         public static Vector3 mousePosition { get; set; }
         public static bool multiTouchEnabled { get; set; }
+        // Keys pressed down in the current frame; tests add to it, the frame loop clears it.
+        public static readonly System.Collections.Generic.List<KeyCode> keysDown = new System.Collections.Generic.List<KeyCode>();
+        public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
     }
 
     public static class GUI
