@@ -63,7 +63,7 @@ public class Achievement : IAppendable {
 	{
 		if (!unlocked) {
 			Unlock ();
-			return false; 
+			return true;
 		}
 		return false;
 	}

@@ -35,7 +35,7 @@ public class Connectivity : MIVEFEN.Connectivity.Internal.ConnectivityBase
 
     public static bool IsInternetConnected()
     {
-        return true;
+        return Application.internetReachability != NetworkReachability.NotReachable;
     }
 
     private void NetworkStateChangeEvent(bool isConnected)

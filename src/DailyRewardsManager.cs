@@ -152,9 +152,10 @@ public class DailyRewardsManager : MonoSingleton<DailyRewardsManager>
 
 	DateTime GetNextDailyResetDate()
 	{
-	    // Midnight of the claim day, plus one day, plus the offset: a claim at 15:00 opens the
-	    // next one at 01:00 the following day.
-	    return (lastRedeemedDate - lastRedeemedDate.TimeOfDay).AddDays(1).Add(timeToResetDaily);
+	    // The first reset after the claim: a claim at 15:00 opens the next one at 01:00 the
+	    // following day, a claim at 00:30 at 01:00 the same day.
+	    var reset = lastRedeemedDate.Date.Add(timeToResetDaily);
+	    return lastRedeemedDate < reset ? reset : reset.AddDays(1);
 	}
 
 	DateTime GetNextMonthlyResetDate()

@@ -160,7 +160,8 @@ public class DailyTasksManager : MonoSingleton<DailyTasksManager>
 
     private DateTime GetNextDailyResetDate()
     {
-        return (timeStarted - timeStarted.TimeOfDay).AddDays(1).Add(timeToReset);
+        var reset = timeStarted.Date.Add(timeToReset);
+        return timeStarted < reset ? reset : reset.AddDays(1);
     }
 
     private void GiveRewardsToPlayer(DailyTaskData.Reward[] rewards)

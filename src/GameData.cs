@@ -14,6 +14,7 @@ public class GameData
     private const string ResourcePath = "GameData";
 
     public static GameData instance;
+    static XmlSerializer serializer;
 
     public StartingCurrencyData startingCurrency = new StartingCurrencyData();
     [XmlArrayItem("level")]
@@ -73,10 +74,13 @@ public class GameData
 
     public static GameData FromXml(string xml)
     {
-        // DailyTaskData.Reward and the Reward struct share a type name, which XML types may not.
-        XmlAttributeOverrides overrides = new XmlAttributeOverrides();
-        overrides.Add(typeof(DailyTaskData.Reward), new XmlAttributes { XmlType = new XmlTypeAttribute("taskReward") });
-        XmlSerializer serializer = new XmlSerializer(typeof(GameData), overrides);
+        if (serializer == null)
+        {
+            // DailyTaskData.Reward and the Reward struct share a type name, which XML types may not.
+            XmlAttributeOverrides overrides = new XmlAttributeOverrides();
+            overrides.Add(typeof(DailyTaskData.Reward), new XmlAttributes { XmlType = new XmlTypeAttribute("taskReward") });
+            serializer = new XmlSerializer(typeof(GameData), overrides);
+        }
         GameData data;
         using (StringReader reader = new StringReader(xml))
         {

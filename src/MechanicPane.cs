@@ -146,7 +146,7 @@ public class MechanicPane : Pane
 
 		currentOptionCost = data.premiumCost;
 
-		if (((index == 0 && TutorialManager.Instance.MechanicStep == MechanicTutorialStep.Explained) ||
+		if (index == 0 && (TutorialManager.Instance.MechanicStep == MechanicTutorialStep.Explained ||
 		    TutorialManager.Instance.MechanicStep == MechanicTutorialStep.Started))
 		{
 			currentOptionCost = 0;

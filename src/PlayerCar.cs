@@ -577,7 +577,7 @@ public class PlayerCar {
     public int GetSimdQuarterTime(){
         if (!simdQuarterTime.HasValue)
         {
-            simdQuarterTime = GetParams().GetSimTime(isBugFix: false);
+            simdQuarterTime = GetParams().GetSimTime(false);
         }
 
         return simdQuarterTime.GetValueOrDefault();

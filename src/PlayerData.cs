@@ -263,6 +263,7 @@ public static class PlayerData
                 RefillFuel();
             }
             Level++;
+            Save();
             ChangedEvent.Fire();
             
             return levelData;

@@ -72,9 +72,7 @@ public class PromotionManager : MonoBehaviour
 	{
 		get
 		{
-			DateTime tomorrow = DateTime.Now.AddDays(1.0);
-			DateTime tomorrowStart = tomorrow.Subtract(DateTime.Now.TimeOfDay);
-			return (int)(tomorrowStart - normalPromotionStartDate).TotalSeconds;
+			return (int)(normalPromotionStartDate.Date.AddDays(1.0) - DateTime.Now).TotalSeconds;
 		}
 	}
 

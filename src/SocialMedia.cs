@@ -163,7 +163,7 @@ public class SocialMedia : MonoBehaviour
 		return false;
 	}
 
-	public void InitReturnData(GameObject playerBoxesParent, PlayerBoxRoller playerBoxRoller, bool isReqs) 
+	public void InitReturnData(GameObject playerBoxesParent, PlayerBoxRoller playerBoxRoller, bool isReqs = false) 
 	{
 		Transform[] ts = playerBoxesParent.GetComponentsInChildren<Transform>();
 		

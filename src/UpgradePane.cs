@@ -470,6 +470,7 @@ public class UpgradePane : Pane
 
 		if (canBuy)
 		{
+			int oldRating = playerCar.GetRating();
 			playerCar.SetOwnedUpgradeStage(this.currentUpgradeType, this.currentUpgradeStage, false);
 
 			bool isMaxStage = this.currentUpgradeStage == 5;
@@ -494,8 +495,6 @@ public class UpgradePane : Pane
 			}
 			else
 			{
-				int oldRating = playerCar.GetRating(currentUpgradeType, playerCar.GetUsedUpgradeStage(currentUpgradeType));
-
 				if(isMaxStage)
 				{
 					statDisplay.SetRatingAnimated(oldRating, playerCar.GetRating());
@@ -529,12 +528,11 @@ public class UpgradePane : Pane
 
 		if (canBuy)
 		{
+			int oldRating = playerCar.GetRating();
 			playerCar.SetOwnedUpgradeStage(this.currentUpgradeType, this.currentUpgradeStage, true);
 			
 			bool isMaxStage = this.currentUpgradeStage == 5;
 			
-			int oldRating = playerCar.GetRating(currentUpgradeType, playerCar.GetUsedUpgradeStage(currentUpgradeType));
-
 			if(isMaxStage)
 			{
 				statDisplay.SetRatingAnimated(oldRating, playerCar.GetRating());
@@ -691,9 +689,8 @@ public class UpgradePane : Pane
 	{
 		if (playerCar.GetUsedUpgradeStage(currentUpgradeType) != currentUpgradeStage)
 		{
+			int oldRating = playerCar.GetRating();
 			playerCar.SetUsedUpgradeStage(currentUpgradeType, currentUpgradeStage);
-
-			int oldRating = playerCar.GetRating(currentUpgradeType, playerCar.GetUsedUpgradeStage(currentUpgradeType));
 			statDisplay.SetRatingAnimated(oldRating, playerCar.GetRating());
 
 			Refresh();

@@ -47,6 +47,7 @@ public class VersusAvatarFetcher : MonoBehaviour, IVersusAvatarFetcher
 
 		avatarTexture = null;
 		VersusManager.Instance.avatarKeeper.ReleaseAvatar(currentId, this);
+		currentId = null;
 	}
 
 

@@ -80,7 +80,7 @@ public class VersusBetWindow : MonoBehaviour
 
     public void Set(VersusReplay replay, IntRange betRange, IntRange aiBetRange, int buttonDelta, int maxAiBetChanges, IntRange allowedBetChange)
     {
-        item.Set(replay, interactable: false);
+        item.Set(replay, false);
         this.betRange = betRange;
         baseAiBetRange = aiBetRange;
         this.aiBetRange = aiBetRange.Clone();
@@ -184,7 +184,7 @@ public class VersusBetWindow : MonoBehaviour
             aiMadeFirstBet = true;
             ChangeBetByAI(UnityEngine.Random.Range(aiBetRange.min, aiBetRange.max));
         }
-        else if (aiBetRange.ContainsValue(betValue, maxIsValid: true))
+        else if (aiBetRange.ContainsValue(betValue, true))
         {
             parent.BettingFinished(betValue);
         }
