@@ -16,6 +16,10 @@ public static class ArrayExtensions
     return Array.TrueForAll(array, match);
   }
 
+  public static int FindIndex<T>(this T[] array, Predicate<T> match) {
+    return Array.FindIndex(array, match);
+  }
+
   public static T GetRandom<T>(this T[] array) {
     return array[UnityEngine.Random.Range(0, array.Length)];
   }

@@ -417,7 +417,7 @@ public class MenuSprites : MonoBehaviour
 		return tierLoaderBackgrounds[tier - 1];
 	}
 
-	public string GetCurrencyTextTag(CurrencyType currency, int variant)
+	public string GetCurrencyTextTag(CurrencyType currency, int variant = 0)
 	{
 		int num = currencyTextTags.FindIndex((CurrencyTextTag t) => t.currency == currency && t.variant == variant);
 		if (num == -1)

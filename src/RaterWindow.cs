@@ -4,15 +4,13 @@
  */
 public class RaterWindow : Window, IEscapeBackable
 {
-	public override void Show()
+	void OnEnable()
 	{
-		base.Show();
 		EscapeButtonHandler.Register(this);
 	}
 
-	public override void Hide()
+	void OnDisable()
 	{
-		base.Hide();
 		EscapeButtonHandler.Deregister(this);
 	}
 
