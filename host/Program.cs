@@ -25,7 +25,8 @@ public static class Program
                 return 2;
             }
             Console.WriteLine("cash: " + (int)PlayerData.Cash + ", premium: " + (int)PlayerData.PremiumCurrency + ", fuel: " + (int)PlayerData.Fuel +
-                ", level: " + (int)PlayerData.Level + ", car: " + CarManager.Instance.CurrentPlayerCarId);
+                ", level: " + (int)PlayerData.Level + ", car: " + CarManager.Instance.CurrentPlayerCarId +
+                ", tier: " + RaceManager.Instance.UnlockedTier + ", races: " + RaceManager.Instance.TotalRacesCompleted);
             EngineHost.Broadcast("OnApplicationQuit");
             return 0;
         }

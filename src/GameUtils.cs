@@ -51,12 +51,12 @@ public class GameUtils
     }
 
     /// <summary>
-    /// The ratio here is current over target: 120 and 100 give i = 1.2, then 1 - (-0.2/5) = 1.04,
-    /// about 104 after ToInt.
+    /// GetPowerMultiplier in percent: current 100 and target 120 give i = 1.2, then 1 - (-0.2/5) =
+    /// 1.04, about 104 after ToInt.
     /// </summary>
     public static int GetPowerMultiplierPercent(int currentRating, int targetRating)
     {
-        FInt i = (FInt) currentRating / targetRating;
+        FInt i = (FInt) targetRating / currentRating;
         return ((1 - ((1 - i)/5))*100).ToInt();
     }
 }
