@@ -40,6 +40,7 @@ public static class Global
             DOTween.Init(recycleAllByDefault: false, useSafeMode: true, logBehaviour: LogBehaviour.Default);
             SocialMedia.Init();
             TapjoyManager.Init();
+            Connectivity.Create();
             MultiplayerController.Init();
             CarManager.Instance.ReportCarDeliveriesToAnalytics();
             initialized = true;

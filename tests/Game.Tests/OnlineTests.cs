@@ -338,7 +338,6 @@ public class OnlineTests
         Boot();
         List<bool> states = new List<bool>();
         Action<bool> record = states.Add;
-        Connectivity.Create();
         Connectivity.networkStateChange += record;
         try
         {
