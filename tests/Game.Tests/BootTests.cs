@@ -144,6 +144,7 @@ public class BootTests
         CarParams tier2 = new CarParams { id = "3" };
         tier2.SetUpgrades(new UpgradeVals());
         PopupManager.ClearAll();
+        EngineHost.RunFrame(); // popups are destroyed at the end of the frame
         new RaceRequirementResolver().ResolveRequirements(race, tier2, CarManager.Instance.GetCar("3"));
         Assert.Equal("popup_car_invalid_owned", GameObject.Find("Popup").GetComponent<Popup>().bodyDisplay.localizationId);
         PopupManager.ClearAll();
