@@ -38,8 +38,8 @@ public class CarShowcaseDragger : Touchable
     {
         base.OnTouchDrag();
         Vector2 delta = (Vector2) Input.mousePosition - lastTouchPos;
-        delta.x /= normalizationFactor.x;
-        delta.y /= normalizationFactor.y;
+        delta.x *= normalizationFactor.x;
+        delta.y *= normalizationFactor.y;
         carShowcase.Dragged(delta);
         lastTouchPos = Input.mousePosition;
     }

@@ -184,6 +184,7 @@ public class MenuControl : MonoBehaviour, IEscapeBackable {
 		}
 
 		if(race.RaceVariant == RaceVariant.Tutorial) {
+			Race.current = null;
 			return;
 		}
 
@@ -243,6 +244,9 @@ public class MenuControl : MonoBehaviour, IEscapeBackable {
 			paneStack.Push(mapPane);
 			versusPane.tier = Race.current.raceData.Tier;
 			paneStack.Push(versusPane);
+		}
+		if (race.forfeited) {
+			Race.current = null;
 		}
 
 		if (CarManager.Instance.preRacePlayerUpgrades != null) {

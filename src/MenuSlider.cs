@@ -89,7 +89,9 @@ public class MenuSlider : Touchable {
     
 	protected virtual void Refresh() {
 		sliderHandle.SetLocalPositionX(pos);
-		ChangedEvent();
+		if (ChangedEvent != null) {
+			ChangedEvent();
+		}
 	}
 		
 }

@@ -133,7 +133,7 @@ public class QuickUpgradesWindow : Window, IEscapeBackable
 		CarManager.Instance.RestorePreRaceUpgrades();
 	}
 
-	private string GetDifficultyId(RaceDifficulty raceDifficulty)
+	public static string GetDifficultyId(RaceDifficulty raceDifficulty)
 	{
 		switch (raceDifficulty)
 		{

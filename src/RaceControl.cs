@@ -463,7 +463,7 @@ public class RaceControl : MonoBehaviour {
 		}
 
 		opponent.finished = true;
-		opponent.finishSpeed = simRaceClone.GetFinishSpeed(1);
+		opponent.finishSpeed = Mathf.FloorToInt(simRaceClone.GetFinishSpeed(1));
 		opponent.time = simRaceClone.GetFinishTime(1);
 
 		var time = simRaceClone.GetTimeToSpeed(1, (FInt)60);

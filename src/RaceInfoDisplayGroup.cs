@@ -23,21 +23,6 @@ public class RaceInfoDisplayGroup : MonoBehaviour
 		RaceDifficulty difficulty = car == null ? RaceDifficulty.Impossible :
 			RaceManager.Instance.CalcRelativeDifficultyByTime(raceData.Tier, raceData.targetTime, car.GetSimdQuarterTime());
 		difficultyPic.sprite = MenuSprites.Instance.GetDifficultySprite(difficulty);
-		difficultyDisplay.Refresh(GetDifficultyId(difficulty));
-	}
-
-	private string GetDifficultyId(RaceDifficulty difficulty)
-	{
-		switch (difficulty)
-		{
-		case RaceDifficulty.Challenging:
-			return "difficulty_medium";
-		case RaceDifficulty.Difficult:
-			return "difficulty_hard";
-		case RaceDifficulty.Impossible:
-			return "difficulty_impossible";
-		default:
-			return "difficulty_easy";
-		}
+		difficultyDisplay.Refresh(QuickUpgradesWindow.GetDifficultyId(difficulty));
 	}
 }
