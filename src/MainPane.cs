@@ -169,9 +169,10 @@ public class MainPane : Pane
                 isShowingSaveConflict = true;
 
                 Dictionary<string, object> pending_dict = (Dictionary<string, object>)JsonMapper.ToObject<Dictionary<string, object>>(DistributedPrefs.pendingSave);
-                if (pending_dict.ContainsKey("Main"))
+                if (pending_dict != null)
                 {
-                    Dictionary<string, object> main = pending_dict["Main"] as Dictionary<string, object>;
+                    // pendingSave is the other device's save store itself, as OverwriteCurrentSave loads it
+                    Dictionary<string, object> main = pending_dict;
 
                     if (main != null)
                     {
