@@ -1,6 +1,25 @@
 using UnityEngine;
+using Xunit;
+using Xunit.Abstractions;
+using Xunit.Sdk;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+[assembly: Xunit.TestCollectionOrderer("ByNameOrderer", "Game.Tests")]
+[assembly: Xunit.TestCaseOrderer("ByNameOrderer", "Game.Tests")]
+
+// One fixed order for the tests, which share one started game.
+public class ByNameOrderer : ITestCollectionOrderer, ITestCaseOrderer
+{
+    public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> collections)
+    {
+        return collections.OrderBy(c => c.DisplayName, StringComparer.Ordinal);
+    }
+
+    public IEnumerable<T> OrderTestCases<T>(IEnumerable<T> cases) where T : ITestCase
+    {
+        return cases.OrderBy(c => c.DisplayName, StringComparer.Ordinal);
+    }
+}
 
 // Starts the game once per test run on a data folder of its own, as the Loader does: Global.Init, then LateInit.
 public static class TestGame
