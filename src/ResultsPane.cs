@@ -128,7 +128,7 @@ public class ResultsPane : Pane {
 		FillOpponentResult();
 
 		var r = race.GetTotalReward();
-		var relevantCurrency = race.raceData.Variant == RaceVariant.Versus ? CurrencyType.Bet : CurrencyType.Cash;
+		var relevantCurrency = race.raceData.Variant == RaceVariant.Versus ? CurrencyType.Versus : CurrencyType.Cash;
 		rewardDisplays.SetAnimated(
 			relevantCurrency,
 			race.GetBaseReward().GetCurrency(relevantCurrency),
