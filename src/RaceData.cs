@@ -30,6 +30,7 @@ public class RaceData {
 	public int idealShiftCashBonus;
 	public int targetTime;
 
+	[XmlElement(IsNullable = true)] // a solo race's opponent is nil
 	public Opponent opponent = new Opponent();
 
 	[DefaultValue(null)]

@@ -221,6 +221,7 @@ public class TutorialManager : MonoBehaviour
         {
             SetStep(TutorialStep.ChooseName);
         }
+        RefreshUnlockedRaces();
         if (StepChangedEvent != null)
         {
             StepChangedEvent();
@@ -235,6 +236,64 @@ public class TutorialManager : MonoBehaviour
             infoPopup.HideLabel();
             infoPopup.SetBody("tutorial_" + shownStep.ToString().ToLowerInvariant());
             infoPopup.SetButtons(new PopupButtonParams(PopupButton.Variant.Orange, moveOn, true, "popup_ok"));
+        }
+        if (MenuControl.instance != null && Race.current == null)
+        {
+            StartTutorialRace();
+        }
+    }
+
+    /// <summary>
+    /// The first races are started by the menu itself: the solo race, then the first opponent race
+    /// until it is won.
+    /// </summary>
+    private void StartTutorialRace()
+    {
+        TutorialRaceData race = null;
+        if (Step == TutorialStep.SoloRace)
+        {
+            race = GameData.instance.tutorialData.soloRace;
+        }
+        else if (Step == TutorialStep.InitialOpponentRace || Step == TutorialStep.InitialOpponentRaceLost)
+        {
+            race = GameData.instance.tutorialData.opponentRace;
+        }
+        if (race != null)
+        {
+            race.Tier = 1;
+            MenuControl.instance.GoRace(race);
+        }
+    }
+
+    /// <summary>
+    /// The first tier's race groups open step by step as the tutorial moves on, and all of them
+    /// once it is done; they are not saved, the step is.
+    /// </summary>
+    private void RefreshUnlockedRaces()
+    {
+        RaceTier tier = RaceManager.Instance.GetTierData(1);
+        if (IsDone())
+        {
+            tier.UnlockAllRaces();
+            return;
+        }
+        tier.LockAllRaces();
+        if (Step >= TutorialStep.ZoneRace)
+        {
+            tier.UnlockRace(RaceVariant.Zone);
+        }
+        if (Step >= TutorialStep.InfluenceRace)
+        {
+            tier.UnlockRace(RaceVariant.Influence);
+        }
+        if (Step >= TutorialStep.BossRace)
+        {
+            tier.UnlockRace(RaceVariant.Boss);
+        }
+        tier.mechanicUnlocked = Step >= TutorialStep.VisitMechanic;
+        if (Step >= TutorialStep.DailyRace)
+        {
+            tier.UnlockRace(RaceVariant.Daily);
         }
     }
 

@@ -81,10 +81,11 @@ public class MenuTests
         return c;
     }
 
-    static void SetTutorialDone()
+    static void SetTutorial(TutorialStep step)
     {
-        SaveManager.Instance.SetString("tutorial", "1;" + (int)TutorialStep.TutorialFinished + ";" + (int)UpgradeTutorialStep.Finished + ";3;4");
+        SaveManager.Instance.SetString("tutorial", "1;" + (int)step + ";" + (int)UpgradeTutorialStep.Finished + ";3;4");
         TutorialManager.Instance.Load();
+        TutorialManager.Instance.RefreshTut();
     }
 
     static void EnsureAudio()
@@ -93,30 +94,34 @@ public class MenuTests
         if (!MenuAudio.instance) Make<MenuAudio>();
     }
 
-    static MenuControl StartMenu(Race race = null, System.Action<MenuControl> setup = null)
+    // The menu's art prefabs (not written here): plain objects of their components.
+    static void RegisterArt()
+    {
+        if (registered) return;
+        registered = true;
+        Prefab<MenuSprites>("MenuSprites");
+        string data = File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "Resources", "GameData.xml"));
+        foreach (System.Text.RegularExpressions.Match m in System.Text.RegularExpressions.Regex.Matches(data, "<(?:mapPicId|picIdOverride)>(.+?)<"))
+            foreach (string size in new[] { "_big", "_small" }) Prefab<Transform>("Sprites/Map/Prefabs/" + m.Groups[1].Value + size);
+        Prefab<Transform>("Sprites/Map/Prefabs/agent_big");
+        foreach (CarData car in GameData.instance.cars)
+        {
+            UnityEngine.Object.DestroyImmediate(Prefab<CarModel>("Prefabs/" + car.modelId).animData.gameObject);
+            foreach (CarPartGroupData part in car.partGroups) Prefab<Transform>("PartGroups/" + part.path);
+        }
+    }
+
+    static MenuControl StartMenu(Race race = null, System.Action<MenuControl> setup = null, TutorialStep step = TutorialStep.TutorialFinished)
     {
         TestGame.Start();
         Race.current = race;
         if (MenuControl.instance) UnityEngine.Object.DestroyImmediate(MenuControl.instance.gameObject);
-        SetTutorialDone();
+        SetTutorial(step);
         PopupManager.ClearAll();
         PlayerData.RefillFuel();
         DailyRewardsManager.Instance.hasRedirectedThisSession = true;
         EnsureAudio();
-        if (!registered)
-        {
-            registered = true;
-            Prefab<MenuSprites>("MenuSprites");
-            string data = File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "Resources", "GameData.xml"));
-            foreach (System.Text.RegularExpressions.Match m in System.Text.RegularExpressions.Regex.Matches(data, "<(?:mapPicId|picIdOverride)>(.+?)<"))
-                foreach (string size in new[] { "_big", "_small" }) Prefab<Transform>("Sprites/Map/Prefabs/" + m.Groups[1].Value + size);
-            Prefab<Transform>("Sprites/Map/Prefabs/agent_big");
-            foreach (CarData car in GameData.instance.cars)
-            {
-                UnityEngine.Object.DestroyImmediate(Prefab<CarModel>("Prefabs/" + car.modelId).animData.gameObject);
-                foreach (CarPartGroupData part in car.partGroups) Prefab<Transform>("PartGroups/" + part.path);
-            }
-        }
+        RegisterArt();
         GameObject go = new GameObject("Menu");
         go.SetActive(false);
         MenuControl menu = go.AddComponent<MenuControl>();
@@ -193,6 +198,7 @@ public class MenuTests
 
     static MapPane OpenMap(MenuControl menu)
     {
+        RegisterArt();
         if (!Resources.Load("Prefabs/MapItems/RaceMapItem"))
         {
             Prefab<RaceMapItem>("Prefabs/MapItems/RaceMapItem");
@@ -415,6 +421,74 @@ public class MenuTests
         slider.Progress = 1f;
         EngineHost.RunFrame();
         UnityEngine.Object.DestroyImmediate(go);
+        Clean();
+    }
+
+    // The race scene that the race loader started by the menu loads, filled as its scene file would hold it.
+    static RaceControl LoadedRaceScene()
+    {
+        bool loaded = false;
+        UnityEngine.Events.UnityAction<Scene, LoadSceneMode> seen = (scene, mode) => loaded = scene.name == "Game_Factory";
+        SceneManager.sceneLoaded += seen;
+        Assert.True(EngineHost.RunUntil(() => loaded, 300));
+        SceneManager.sceneLoaded -= seen;
+        return RaceTests.OpenRaceScene();
+    }
+
+    static MenuControl ReturnToMenu()
+    {
+        Assert.True(EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == "Menu", 300));
+        return StartMenu(Race.current, null, TutorialManager.Instance.Step);
+    }
+
+    [Fact]
+    public void TutorialRacesAreStartedByTheMenuFromTheNameWindowToTheRankingStep()
+    {
+        if (RaceLoader.instance) UnityEngine.Object.Destroy(RaceLoader.instance.gameObject); // left by the map test
+        MenuControl menu = StartMenu(null, null, TutorialStep.ChooseName);
+        RaceTests.MakePrefabs();
+        Assert.True(menu.initialNameWindow.gameObject.activeSelf);
+        Assert.Null(Race.current);
+        Call(menu.initialNameWindow, "SkipAction");
+        Assert.Equal(TutorialStep.SoloRace, TutorialManager.Instance.Step);
+        Assert.Equal(RaceVariant.Tutorial, Race.current.RaceVariant);
+        Assert.Null(Race.current.opponent);
+        RaceControl control = LoadedRaceScene();
+        Assert.False(control.ui.pauseButton.activeSelf);
+        RaceTests.Drive(control);
+        Clean();
+
+        // Back in the menu the first opponent race starts; lost once, it is tried again in the race scene.
+        menu = ReturnToMenu();
+        Clean();
+        Assert.Equal(TutorialStep.InitialOpponentRace, TutorialManager.Instance.Step);
+        Assert.Equal(RaceVariant.Tutorial, Race.current.RaceVariant);
+        Assert.NotNull(Race.current.opponent);
+        control = LoadedRaceScene();
+        RaceTests.Drive(control, shift: false);
+        Assert.False(Race.current.HasPlayerWon());
+        RaceTutorialElements hints = control.ui.GetComponentInChildren<RaceTutorialElements>(true);
+        Assert.True(hints.tutorialRestartPopup.activeSelf);
+        Call(control.ui, "TutorialRestartAction");
+        control = LoadedRaceScene();
+        hints = control.ui.GetComponentInChildren<RaceTutorialElements>(true);
+        RaceTests.Drive(control, () => hints.nitro.activeSelf);
+        Call(control.ui, "NitroAction");
+        RaceTests.Drive(control);
+        Assert.True(Race.current.HasPlayerWon());
+        Clean();
+
+        // The win moves on to the ranking step; once its explanation is closed, the map offers the first zone race.
+        menu = ReturnToMenu();
+        Clean();
+        Assert.Null(Race.current);
+        Assert.Equal(TutorialStep.RankingRoom, TutorialManager.Instance.Step);
+        Assert.Equal("tutorial_rankingroom", Popups()[0].bodyDisplay.localizationId);
+        Press(Popups()[0], 0);
+        Assert.Equal(TutorialStep.ZeroRacesAfterRanking, TutorialManager.Instance.Step);
+        OpenMap(menu);
+        Assert.Same(RaceManager.Instance.GetTierData(1).zoneRaceGroup.GetCurrentRace(), menu.mapPane.currentChosenRace);
+        Assert.False(RaceManager.Instance.GetTierData(1).bossRaceGroup.CanRace());
         Clean();
     }
 }

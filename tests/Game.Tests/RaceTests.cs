@@ -82,6 +82,7 @@ public class RaceTests
         EngineHost.RunFrame();
         SaveManager.Instance.SetString("tutorial", "1;" + (int)step + ";" + (int)UpgradeTutorialStep.Finished + ";3;4");
         TutorialManager.Instance.Load();
+        TutorialManager.Instance.RefreshTut();
     }
 
     static CarParams PlayerCar(string id, bool maxed = false)
@@ -92,7 +93,7 @@ public class RaceTests
     }
 
     // Art prefabs the race and results load (not written here): plain objects of their components.
-    static void MakePrefabs()
+    internal static void MakePrefabs()
     {
         if (prefabs) return;
         foreach (string model in new[] { "Car_1", "Car_2", "Car_3", "Police_1" }) Prefab<CarModel>("Prefabs/" + model).length = 4f;
@@ -105,7 +106,7 @@ public class RaceTests
     }
 
     // The race scene as the scene file would hold it; it starts (Awake) when the root is activated.
-    static RaceControl OpenRaceScene()
+    internal static RaceControl OpenRaceScene()
     {
         TestGame.Start();
         Time.timeScale = 1;
@@ -134,7 +135,7 @@ public class RaceTests
     }
 
     // Plays the player's car (revs held mid perfect band, shifts on the perfect light) until the race has ended or the frame count is reached.
-    static void Drive(RaceControl control, System.Func<bool> until = null, int maxFrames = 60 * 40)
+    internal static void Drive(RaceControl control, System.Func<bool> until = null, int maxFrames = 60 * 40, bool shift = true)
     {
         until = until ?? (() => control.state == RaceControl.State.Finished);
         CarHolder car = control.player.car;
@@ -142,7 +143,7 @@ public class RaceTests
         {
             if (control.state == RaceControl.State.NotStarted || control.state == RaceControl.State.Revving)
                 control.ui.throttle.isPressed = car.simCar.RPM < (car.simCar.CurrentGear.perfectRPM + car.simCar.CurrentGear.perfectMaxRPM).ToInt() / 2;
-            else if (car.CurrentPotentialShiftType == Car.ShiftType.Perfect && car.GearNum < car.MaxGear && !car.IsShifting)
+            else if (shift && car.CurrentPotentialShiftType == Car.ShiftType.Perfect && car.GearNum < car.MaxGear && !car.IsShifting)
                 control.ui.SendMessage("GearUpAction");
             return until();
         }, maxFrames);
@@ -458,5 +459,30 @@ public class RaceTests
         PopupManager.ClearAll();
         Object.Destroy(menu.gameObject);
         EngineHost.RunFrame();
+    }
+
+    [Fact]
+    public void WonBossRaceComesBackThroughTheAfterBossLoaderToTheMenuWithItsResults()
+    {
+        TestGame.Start();
+        SetTutorial(TutorialStep.TutorialFinished);
+        BossRaceGroup bosses = RaceManager.Instance.GetTierData(1).bossRaceGroup;
+        int step = bosses.CurrentTotalStep, cash = PlayerData.Cash;
+        Race.SetNew(bosses.GetCurrentRace(), PlayerCar("1", true));
+        Race race = Race.current;
+        RaceControl control = OpenRaceScene();
+        Drive(control);
+        Assert.True(race.HasPlayerWon());
+        Assert.True(EngineHost.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "AfterBossLoader", 300));
+        new GameObject("AfterBossLoader").AddComponent<AfterBossLoader>();
+        Assert.True(EngineHost.RunUntil(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "Menu", 300));
+        MenuControl menu = OpenMenu();
+        Clean();
+        Assert.Equal(PaneType.Results, menu.GetCurrentPaneType());
+        Assert.Equal(step + 1, bosses.CurrentTotalStep);
+        Assert.Equal(cash + race.GetTotalReward().Cash, (int)PlayerData.Cash);
+        Object.Destroy(menu.gameObject);
+        LeaveScene();
+        bosses.LoadFromString(step.ToString());
     }
 }
