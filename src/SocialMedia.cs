@@ -9,6 +9,7 @@ using UnityEngine.SceneManagement;
 using System.Linq;
 using MIVEFEN.Localization;
 using DG.Tweening;
+using Facebook.Unity;
 
 public class SocialMedia : MonoBehaviour 
 {
@@ -261,6 +262,7 @@ public class SocialMedia : MonoBehaviour
 	{
 		isRefreshingFBUserInfo = true;
 		isFBUserInfoCurrent = false;
+		FB.API("/me?fields=id,name", HttpMethod.GET, result => FBUserInfoReceived(string.IsNullOrEmpty(result.Error) ? JsonUtility.FromJson<FacebookUserInfo>(result.RawResult) : null));
 	}
 	
 	class FacebookUserInfo
@@ -651,6 +653,11 @@ public class SocialMedia : MonoBehaviour
 		instance.isFbLoggingIn = true;
 		instance.afterSignAction = afterSignInAction;
 		var permissions = new[] { "email", };
+		FB.LogInWithReadPermissions(permissions, result =>
+		{
+			instance.isFbLoggingIn = false;
+			if (string.IsNullOrEmpty(result.Error)) FBLoginSuccess(); else FbLoginFailed(result.Error);
+		});
 	}
 
 	public static void LoginToTwitter(Action afterSignInAction)

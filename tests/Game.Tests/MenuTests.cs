@@ -66,7 +66,7 @@ public class MenuTests
     }
 
     // A prefab is an object under an inactive holder: Instantiate gives an active copy.
-    static T Prefab<T>(string path) where T : Component
+    static T Prefab<T>(string path, int depth = 2) where T : Component
     {
         if (!prefabs)
         {
@@ -75,7 +75,7 @@ public class MenuTests
             UnityEngine.Object.DontDestroyOnLoad(prefabs);
         }
         arrayLength = 6;
-        T c = Make<T>(prefabs, 2);
+        T c = Make<T>(prefabs, depth);
         arrayLength = 0;
         Resources.Register(path, c.gameObject);
         return c;
@@ -355,6 +355,39 @@ public class MenuTests
         Assert.Equal(speeds[0], speeds[1], 3);
         Assert.InRange(showcase.currentCameraPivot.localEulerAngles.y, 180f, 360f);
         UnityEngine.Object.DestroyImmediate(showcase.gameObject);
+    }
+
+    [Fact]
+    public void VersusFromTheMapSignsInThroughFacebookAndPlayFabFindsOpponentsAndStartsARace()
+    {
+        MenuControl menu = StartMenu(null, m =>
+        {
+            BindingFlags own = BindingFlags.Instance | BindingFlags.NonPublic;
+            typeof(VersusPane).GetField("replayItemPrefab", own).SetValue(m.versusPane, Prefab<VersusReplayItem>("VersusReplayItem").gameObject);
+            typeof(VersusStreakDisplay).GetField("rewardItemPrefab", own).SetValue(Field<VersusStreakDisplay>(m.versusPane, "streakDisplay"), Prefab<VersusRewardItem>("VersusRewardItem").gameObject);
+            Field<HorizontalScrollList>(m.versusPane, "replayItemList").slots = new[] { Make<Transform>(m.versusPane.transform) };
+            typeof(VersusBetWindow).GetField("parent", own).SetValue(Field<VersusBetWindow>(m.versusPane, "betChooseGroup"), m.versusPane);
+            Field<Window>(m.versusPane, "fbWindow").SetActive(false);
+            if (!Resources.Load("Prefabs/RaceLoaders/VersusRaceLoader")) Prefab<VersusRaceLoader>("Prefabs/RaceLoaders/VersusRaceLoader", 3);
+        });
+        MapPane map = OpenMap(menu);
+        VersusPane pane = menu.versusPane;
+        RaceManager.Instance.GetTierData(1).bossRaceGroup.LoadFromString("1");
+        map.tiers[0].Refresh();
+        Call(map.tiers[0].GetItem(MapItem.Type.Versus), "ButtonAction");
+        Assert.Equal(PaneType.Versus, menu.GetCurrentPaneType());
+        Assert.True(EngineHost.RunUntil(() => pane.CanHide() && !VersusManager.Instance.searchingForReplays, 1200));
+        Assert.True(PlayFabManager.Instance.IsLoggedIn);
+        Assert.Equal(SocialMedia.instance.fbId, PlayFabManager.Instance.SavedFBId);
+        VersusReplay opponent = VersusManager.Instance.foundReplays[0];
+        Assert.Contains(opponent, GameData.instance.versusReplayGroups[0].replays);
+        Call(Field<List<VersusReplayItem>>(pane, "replayItems")[0], "PressedAction");
+        VersusBetWindow bet = Field<VersusBetWindow>(pane, "betChooseGroup");
+        Assert.True(EngineHost.RunUntil(() => Field<bool>(bet, "isPlayerBetting"), 600));
+        Call(bet, "AcceptBetAction");
+        Assert.Same(opponent, ((VersusRaceData)Race.current.raceData).replay);
+        Assert.True(EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == "Game_Factory", 300));
+        Clean();
     }
 
     class TapTarget : MonoBehaviour
