@@ -321,6 +321,7 @@ public class OnlineTests
         Boot();
         LocalServer.Serve("/spreadsheets/d/upgrade-map/export", "carId\tupgrades\n1\t1200000\n");
         AutoDownloader downloader = new AutoDownloader();
+        downloader.QueueFile("unknown");
         downloader.QueueFile("upgradeMap");
         downloader.Resume();
         Wait(() => { downloader.Update(1 / 60f); return downloader.finishedFiles.Count > 0; });

@@ -11,7 +11,17 @@ namespace MIVEFEN.GoogleDriveAccess
         private const string FileListResource = "GoogleDriveAccess/tsv_files";
         private const string ExportUrl = "https://docs.google.com/spreadsheets/d/{0}/export?format=tsv";
 
-        public Dictionary<string, TSVFile> Files { get; private set; }
+        public FileList Files { get; private set; }
+
+        // The downloader looks files up by id and checks for null, so an unknown id gives null.
+        public class FileList : Dictionary<string, TSVFile>
+        {
+            public new TSVFile this[string id]
+            {
+                get { TSVFile file; return TryGetValue(id, out file) ? file : null; }
+                set { base[id] = value; }
+            }
+        }
 
         private static string Folder
         {
@@ -20,7 +30,7 @@ namespace MIVEFEN.GoogleDriveAccess
 
         protected override void Init()
         {
-            Files = new Dictionary<string, TSVFile>();
+            Files = new FileList();
             TextAsset list = Resources.Load<TextAsset>(FileListResource);
             if (list == null)
                 return;
