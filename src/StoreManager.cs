@@ -130,7 +130,8 @@ public class StoreManager : MonoSingleton<StoreManager>
 
     public void InitPurchases()
     {
-        AppStore.Initialize(Array.ConvertAll(GameData.instance.shopData.iaps, iap => iap.id));
+        IAPData[] iaps = GameData.instance.shopData.iaps;
+        AppStore.Initialize(Array.ConvertAll(iaps, iap => iap.id), Array.ConvertAll(Array.FindAll(iaps, iap => iap.consumable), iap => iap.id));
         isReady = true;
     }
 

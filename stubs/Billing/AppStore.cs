@@ -9,6 +9,7 @@ namespace Billing
     {
         static bool paid;
         static readonly List<string> products = new List<string>();
+        static readonly List<string> consumables = new List<string>();
         static readonly List<string> purchased = new List<string>();
 
         public static event Action<string, string> PurchaseSucceeded;
@@ -27,10 +28,12 @@ namespace Billing
             EngineHost.Resetting += () => { PurchaseSucceeded = null; PurchaseFailed = null; PurchasesRestored = null; products.Clear(); };
         }
 
-        public static void Initialize(string[] productIds)
+        public static void Initialize(string[] productIds, string[] consumableIds)
         {
             products.Clear();
             products.AddRange(productIds);
+            consumables.Clear();
+            consumables.AddRange(consumableIds);
         }
 
         public static void Purchase(string productId)
@@ -45,7 +48,8 @@ namespace Billing
             }
             else
             {
-                purchased.Add(productId);
+                // A consumable is used up once delivered, so only the others are restored.
+                if (!consumables.Contains(productId)) purchased.Add(productId);
                 PurchaseSucceeded?.Invoke(productId, Guid.NewGuid().ToString("N"));
             }
         }

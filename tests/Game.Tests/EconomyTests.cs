@@ -253,26 +253,34 @@ public class EconomyTests
             int cash = PlayerData.Cash;
             int premium = PlayerData.PremiumCurrency;
             StoreManager.Instance.PurchaseItem(packId);
+            StoreManager.Instance.PurchaseItem("gold_1");
+            ShopData shop = GameData.instance.shopData;
+            int gold = shop.GetNormalItem("gold_1").amount.PremiumCurrency;
             int packCash = pack.currency1.GetReward().Cash + pack.currency2.GetReward().Cash;
             int packPremium = pack.currency1.GetReward().PremiumCurrency + pack.currency2.GetReward().PremiumCurrency;
             Assert.Equal(cash + packCash, (int)PlayerData.Cash);
-            Assert.Equal(premium + packPremium, (int)PlayerData.PremiumCurrency);
+            Assert.Equal(premium + packPremium + gold, (int)PlayerData.PremiumCurrency);
             Assert.Equal(pack.HasUnlimitedFuel(), PlayerData.UnlimitedFuel);
-            Assert.Equal(bought + 3, GameSessionInfo.iapsBought);
-            ShopData shop = GameData.instance.shopData;
+            Assert.Equal(bought + 4, GameSessionInfo.iapsBought);
             Assert.Equal(spent + shop.GetIAPData("ext_fuel").referencePrice + shop.GetIAPData(boss.id).referencePrice
-                + shop.GetIAPData(packId).referencePrice, StoreManager.totalPurchasedCost, 3);
+                + shop.GetIAPData(packId).referencePrice + shop.GetIAPData("gold_1").referencePrice, StoreManager.totalPurchasedCost, 3);
             // The purchase rotates the offer to the pack that now fits the player.
             Assert.True(promos.HasNewStarterPackPending());
             Assert.NotEqual(packId, promos.newStarterPackId);
 
+            // On a fresh save the store gives back the tank and the boss car, not the consumed gold.
+            Fresh();
+            cash = PlayerData.Cash;
+            premium = PlayerData.PremiumCurrency;
+            bought = GameSessionInfo.iapsBought;
             spent = StoreManager.totalPurchasedCost;
             StoreManager.Instance.RestorePurchases();
-            Assert.Equal(cash + packCash, (int)PlayerData.Cash);
-            Assert.Equal(premium + packPremium, (int)PlayerData.PremiumCurrency);
-            Assert.Equal(bought + 3, GameSessionInfo.iapsBought);
-            Assert.Equal(spent, StoreManager.totalPurchasedCost);
             Assert.Equal(15, PlayerData.MaxFuel);
+            Assert.True(CarManager.Instance.IsCarOwned(boss.carId));
+            Assert.Equal(cash, (int)PlayerData.Cash);
+            Assert.Equal(premium, (int)PlayerData.PremiumCurrency);
+            Assert.Equal(bought, GameSessionInfo.iapsBought);
+            Assert.Equal(spent, StoreManager.totalPurchasedCost);
         }
         finally
         {
