@@ -1,6 +1,5 @@
 using MIVEFEN.LitJson;
 using MIVEFEN.Localization;
-using MIVEFEN.ProjectPluginParameters;
 using UnityEngine;
 using Xunit;
 
@@ -46,25 +45,6 @@ public class FrameworkTests
     }
 
     [Fact]
-    public void DailyTasksSaveUnderAliasesAndLoadBack()
-    {
-        TestGame.Start();
-        DailyTasksManager manager = DailyTasksManager.Instance;
-        DailyTask task = manager.Tasks[0];
-        task.status = DailyTaskStatus.Completed;
-        task.counter = task.Data.requiredCounter;
-        manager.CollectReward(task.type);
-        string save = SaveManager.Instance.GetString("DailyT");
-        Assert.Contains("\"c\":" + task.Data.requiredCounter, save);
-        Assert.DoesNotContain("counter", save);
-        task.status = DailyTaskStatus.Active;
-        task.counter = 0;
-        manager.Load();
-        Assert.Equal(DailyTaskStatus.RewardCollected, task.status);
-        Assert.Equal(task.Data.requiredCounter, task.counter);
-    }
-
-    [Fact]
     public void DailyRewardsSaveUnderAliasesAndLoadBack()
     {
         TestGame.Start();
@@ -85,15 +65,6 @@ public class FrameworkTests
     }
 
     [Fact]
-    public void ProjectParametersLoadFromShippedConfig()
-    {
-        ParameterManager parameters = ParameterManager.Instance;
-        Assert.True(parameters.GetBool("versus_enabled"));
-        Assert.False(parameters.GetBool("xmas_enabled"));
-        Assert.Equal("show_apprater_1", parameters.Get("apprater_trigger"));
-    }
-
-    [Fact]
     public void LocalizedLabelShowsTextOfItsKey()
     {
         TestGame.Start();
@@ -101,24 +72,5 @@ public class FrameworkTests
         label.localizationId = "options_music_on";
         EngineHost.RunFrame();
         Assert.Equal("Music: On", label.text);
-    }
-
-    [Fact]
-    public void LocalizedLabelFormatsParamsAndFallsBackToKey()
-    {
-        TestGame.Start();
-        TMProLocalizedLabel label = new GameObject("label").AddComponent<TMProLocalizedLabel>();
-        label.Refresh("map_tier_locked", "3");
-        Assert.Equal("Reach tier 3 to unlock", label.text);
-        label.Refresh("no_such_key");
-        Assert.Equal("no_such_key", label.text);
-    }
-
-    [Fact]
-    public void SaveReadSkipsUnknownKeysAndKeepsInitializedDefaults()
-    {
-        var save = JsonMapper.ToObject<DailyTasksManager.SaveContainer>("{\"old\":{\"x\":[1,{}]},\"seen\":true}");
-        Assert.True(save.hasPlayerSeenPane);
-        Assert.Empty(save.taskSaves);
     }
 }

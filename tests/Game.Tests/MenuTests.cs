@@ -286,16 +286,21 @@ public class MenuTests
     public void ForfeitedRaceGoesToShopAndIsNotCountedAgainOnReload()
     {
         TestGame.Start();
-        Race.SetNew(RaceManager.Instance.GetTierData(1).zoneRaceGroup.GetCurrentRace(), CarManager.Instance.CurrentPlayerCar.GetParams());
+        InfluenceRaceGroup group = RaceManager.Instance.GetTierData(1).influenceRaceGroup;
+        Race.SetNew(group.GetCurrentRace(), CarManager.Instance.CurrentPlayerCar.GetParams());
         Race race = Race.current;
+        race.playerResult.timeMillis = 12000;
+        race.opponentResult.timeMillis = 13000;
         race.forfeited = true;
         race.quitToShop = true;
-        int games = GameSessionInfo.totalGameCount;
+        int games = GameSessionInfo.totalGameCount, step = group.CurrentStep, cash = PlayerData.Cash;
         MenuControl menu = StartMenu(race);
         Assert.Equal(PaneType.Shop, menu.GetCurrentPaneType());
         Assert.Null(Race.current);
         StartMenu(Race.current);
         Assert.Equal(games + 1, GameSessionInfo.totalGameCount);
+        Assert.Equal(step, group.CurrentStep);
+        Assert.Equal(cash, (int)PlayerData.Cash);
         Clean();
     }
 

@@ -326,7 +326,7 @@ public class RaceTests
     }
 
     [Fact]
-    public void FinishedRaceIsRecordedPaidAndSavedAndAForfeitIsNotCounted()
+    public void FinishedRaceIsRecordedPaidAndSaved()
     {
         TestGame.Start();
         SetTutorial(TutorialStep.TutorialFinished);
@@ -358,16 +358,6 @@ public class RaceTests
         Assert.True(tier.bossRaceGroup.IsCompleted());
         Assert.Equal(2, rm.UnlockedTier);
 
-        int step = tier.influenceRaceGroup.CurrentStep;
-        Race.SetNew(tier.influenceRaceGroup.GetCurrentRace(), PlayerCar("1", true));
-        Race.current.SetPlayerResult(new Race.Result { timeMillis = 12000 });
-        Race.current.SetOpponentResult(new Race.Result { timeMillis = 13000 });
-        Race.current.forfeited = true;
-        cash = PlayerData.Cash;
-        typeof(MenuControl).GetMethod("StartFromRaceResults", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(menu, null);
-        Assert.Equal(step, tier.influenceRaceGroup.CurrentStep);
-        Assert.Equal(races + 1, rm.TotalRacesCompleted);
-        Assert.Equal(cash, (int)PlayerData.Cash);
         Object.Destroy(menu.gameObject);
         EngineHost.RunFrame();
         Race.current = null;

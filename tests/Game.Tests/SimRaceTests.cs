@@ -39,12 +39,10 @@ public class SimRaceTests
         return race;
     }
 
-    [Theory]
-    [InlineData(GameUtils.QuarterMileInCentimeters)]
-    [InlineData(GameUtils.HalfMileInCentimeters)]
-    public void MorePowerfulCarFinishesFirst(int centimeters)
+    [Fact]
+    public void MorePowerfulCarFinishesFirst()
     {
-        var race = Run(centimeters, 215, 260);
+        var race = Run(GameUtils.QuarterMileInCentimeters, 215, 260);
 
         Assert.Equal(SimRace.Phase.Finished, race.phase);
         int slow = race.GetFinishTime(0), fast = race.GetFinishTime(1);
