@@ -10,15 +10,9 @@ using UnityEngine;
 
 public static class PopupManager
 {
-    private static readonly string[] ButtonPrefabPaths =
-    {
-        "Prefabs/Popups/Buttons/PopupButtonGrey", "Prefabs/Popups/Buttons/PopupButtonGreen", "Prefabs/Popups/Buttons/PopupButtonOrange"
-    };
-
     private static readonly List<Popup> queue = new List<Popup>();
     private static bool initialized;
     private static Transform position;
-    private static Transform prefabHolder;
 
     public static Transform popupPosition
     {
@@ -39,31 +33,6 @@ public static class PopupManager
         {
             initialized = true;
             Popup.ClosedEvent += PopupClosed;
-        }
-        EnsureButtonPrefabs();
-    }
-
-    /// <summary>
-    /// Popup buttons are spawned from prefabs by path; where no such prefab exists, a plain button
-    /// built here stands in for it.
-    /// </summary>
-    private static void EnsureButtonPrefabs()
-    {
-        foreach (string path in ButtonPrefabPaths)
-        {
-            if (!Resources.Load(path))
-            {
-                if (!prefabHolder)
-                {
-                    prefabHolder = new GameObject("PopupPrefabs").transform;
-                    prefabHolder.gameObject.SetActive(false);
-                    prefabHolder.parent = PersistentAnchor.Get();
-                }
-                GameObject go = new GameObject(path.Substring(path.LastIndexOf('/') + 1));
-                go.transform.parent = prefabHolder;
-                go.AddComponent<PopupButton>().label = CreateLabel(go.transform, "Label");
-                Resources.Register(path, go);
-            }
         }
     }
 
@@ -121,7 +90,6 @@ public static class PopupManager
 
     private static T Build<T>(string name) where T : Popup
     {
-        EnsureButtonPrefabs();
         GameObject go = new GameObject(name);
         go.transform.position = popupPosition.position;
         bool waits = HasActivePopups();

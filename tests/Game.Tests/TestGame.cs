@@ -1,3 +1,4 @@
+using MIVEFEN.Localization;
 using UnityEngine;
 using Xunit;
 using Xunit.Abstractions;
@@ -34,6 +35,18 @@ public static class TestGame
         }
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N")));
         EngineHost.Reset();
+        // The popup buttons' prefabs are art: a button with its label, kept under an inactive holder.
+        GameObject art = new GameObject("PopupButtons");
+        art.SetActive(false);
+        UnityEngine.Object.DontDestroyOnLoad(art);
+        foreach (string variant in new[] { "Grey", "Green", "Orange" })
+        {
+            GameObject button = new GameObject("PopupButton" + variant), label = new GameObject("Label");
+            button.transform.parent = art.transform;
+            label.transform.parent = button.transform;
+            button.AddComponent<PopupButton>().label = label.AddComponent<TMProLocalizedLabel>();
+            Resources.Register("Prefabs/Popups/Buttons/PopupButton" + variant, button);
+        }
         Global.Init();
         Global.LateInit();
         EngineHost.RunFrames(2);
