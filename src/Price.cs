@@ -12,13 +12,6 @@ public struct Price
     [XmlAttribute("versus"), DefaultValue(0)]
     public int VersusCurrency;
 
-    public Price(int cash, int premiumCurrency, int versusCurrency)
-    {
-        Cash = cash;
-        PremiumCurrency = premiumCurrency;
-        VersusCurrency = versusCurrency;
-    }
-
     public bool HasCashPrice()
     {
         return Cash > 0;

@@ -69,12 +69,6 @@ public static class ProfileData
         Save();
     }
 
-    public static int GetBestTime(RaceDistance distance, int tier)
-    {
-        int best;
-        return bestTimes.TryGetValue(GetBestKey(distance, tier), out best) ? best : 0;
-    }
-
     public static int GetWinsWithCar(string carId)
     {
         int wins;

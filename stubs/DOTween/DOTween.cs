@@ -9,9 +9,9 @@ namespace DG.Tweening
 
     public enum Ease { Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InCubic, OutCubic, InOutCubic, InBack, OutBack }
     public enum LoopType { Restart, Yoyo }
-    public enum LogBehaviour { Default, Verbose, ErrorsOnly }
+    public enum LogBehaviour { Default, ErrorsOnly }
     public enum RotateMode { FastBeyond360 }
-    public enum UpdateType { Normal, Late }
+    public enum UpdateType { Late }
 
     public static class DOTween
     {

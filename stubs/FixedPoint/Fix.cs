@@ -51,15 +51,12 @@ namespace EvviVanFPLib
 
         public static Fix operator +(Fix a, Fix b) { return new Fix { RawValue = a.RawValue + b.RawValue }; }
         public static Fix operator -(Fix a, Fix b) { return new Fix { RawValue = a.RawValue - b.RawValue }; }
-        public static Fix operator -(Fix a) { return a.Inverse; }
         public static Fix operator *(Fix a, Fix b) { return new Fix { RawValue = (a.RawValue * b.RawValue) >> SHIFT_AMOUNT }; }
         public static Fix operator *(Fix a, int b) { return new Fix { RawValue = a.RawValue * b }; }
         public static Fix operator /(Fix a, Fix b) { return new Fix { RawValue = (a.RawValue << SHIFT_AMOUNT) / b.RawValue }; }
         public static Fix operator /(Fix a, int b) { return new Fix { RawValue = a.RawValue / b }; }
         public static Fix operator %(Fix a, Fix b) { return new Fix { RawValue = a.RawValue % b.RawValue }; }
 
-        public static bool operator ==(Fix a, Fix b) { return a.RawValue == b.RawValue; }
-        public static bool operator !=(Fix a, Fix b) { return a.RawValue != b.RawValue; }
         public static bool operator <(Fix a, Fix b) { return a.RawValue < b.RawValue; }
         public static bool operator >(Fix a, Fix b) { return a.RawValue > b.RawValue; }
         public static bool operator <=(Fix a, Fix b) { return a.RawValue <= b.RawValue; }

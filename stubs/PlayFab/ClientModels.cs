@@ -5,7 +5,7 @@ using PlayFab.SharedModels;
 
 namespace PlayFab.ClientModels
 {
-    public enum CloudScriptRevisionOption { Live, Latest, Specific }
+    public enum CloudScriptRevisionOption { Specific }
 
     public class GetPlayerCombinedInfoRequestParams { public bool GetUserAccountInfo; }
     public class GetPlayerCombinedInfoResultPayload { public UserAccountInfo AccountInfo; }

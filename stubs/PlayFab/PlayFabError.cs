@@ -3,7 +3,7 @@ namespace PlayFab
 {
     public enum PlayFabErrorCode
     {
-        Unknown, ConnectionError, InvalidParams, NotAuthenticated, AccountNotFound, InvalidEmailOrPassword,
+        ConnectionError, InvalidParams, NotAuthenticated, AccountNotFound, InvalidEmailOrPassword,
         InvalidUsernameOrPassword, UsernameNotAvailable, EmailAddressNotAvailable, LinkedAccountAlreadyClaimed,
         AccountAlreadyLinked, AccountNotLinked, InsufficientFunds, InvalidReceipt, APIRequestLimitExceeded,
         APIClientRequestRateLimitExceeded

@@ -42,7 +42,6 @@ namespace UnityEngine
         readonly Dictionary<string, object> props = new Dictionary<string, object>();
         public Shader shader { get; set; }
         public Material() { }
-        public Material(Shader shader) { this.shader = shader; }
         public Material(Material source)
         {
             shader = source.shader;
@@ -93,7 +92,7 @@ namespace UnityEngine
         public Mesh sharedMesh { get; set; }
     }
 
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+    public enum FontStyle { Normal }
 
     public struct CharacterInfo
     {
@@ -245,7 +244,7 @@ namespace UnityEngine
         public static void Combine(GameObject[] gos, GameObject staticBatchRoot) { }
     }
 
-    public enum TouchScreenKeyboardType { Default, ASCIICapable, NumbersAndPunctuation, URL, NumberPad, PhonePad, NamePhonePad, EmailAddress }
+    public enum TouchScreenKeyboardType { Default }
     public class TouchScreenKeyboard
     {
         public static bool hideInput { get; set; }
@@ -262,7 +261,6 @@ namespace UnityEngine
     public class AndroidJavaObject : IDisposable
     {
         public AndroidJavaObject() { }
-        public AndroidJavaObject(string className, params object[] args) { }
         static T Inert<T>() { return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject() : default(T); }
         public void Call(string methodName, params object[] args) { }
         public T Call<T>(string methodName, params object[] args) { return Inert<T>(); }

@@ -26,7 +26,6 @@ namespace UnityEngine
             Fill(o, JsonNode.Parse(json) as JsonObject);
             return o;
         }
-        public static void FromJsonOverwrite(string json, object objectToOverwrite) { Fill(objectToOverwrite, JsonNode.Parse(json) as JsonObject); }
 
         static IEnumerable<FieldInfo> Fields(Type type)
         {

@@ -85,11 +85,6 @@ namespace UnityEngine
             if (c != null) c.methodName = methodName;
             return c;
         }
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine c in EngineHost.coroutines) if (c.owner == this && c.Root == routine) c.done = true;
-        }
         public void StopCoroutine(string methodName)
         {
             foreach (Coroutine c in EngineHost.coroutines) if (c.owner == this && c.methodName == methodName) c.done = true;
@@ -106,7 +101,6 @@ namespace UnityEngine
         }
         public void CancelInvoke() { EngineHost.invokes.RemoveAll(i => i.owner == this); }
         public void CancelInvoke(string methodName) { EngineHost.invokes.RemoveAll(i => i.owner == this && i.method == methodName); }
-        public bool IsInvoking() { return EngineHost.invokes.Exists(i => i.owner == this); }
         public bool IsInvoking(string methodName) { return EngineHost.invokes.Exists(i => i.owner == this && i.method == methodName); }
     }
 
@@ -197,7 +191,6 @@ namespace UnityEngine
         public bool isDone { get { return completed; } }
         public float progress { get; internal set; }
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
         internal void Complete() { completed = true; progress = 1f; }
     }
 }

@@ -4,7 +4,7 @@ using UnityEngine.Events;
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
+    public enum LoadSceneMode { Single }
 
     public struct Scene
     {
@@ -17,8 +17,6 @@ namespace UnityEngine.SceneManagement
         public bool IsValid() { return sceneName != null; }
         public override bool Equals(object o) { return o is Scene s && s.sceneName == sceneName; }
         public override int GetHashCode() { return sceneName == null ? 0 : sceneName.GetHashCode(); }
-        public static bool operator ==(Scene a, Scene b) { return a.sceneName == b.sceneName; }
-        public static bool operator !=(Scene a, Scene b) { return a.sceneName != b.sceneName; }
     }
 
     public static class SceneManager
@@ -39,7 +37,6 @@ namespace UnityEngine.SceneManagement
         public static Scene GetSceneAt(int index) { return loaded[index]; }
 
         public static void LoadScene(string sceneName) { LoadSceneAsync(sceneName, LoadSceneMode.Single); }
-        public static void LoadScene(string sceneName, LoadSceneMode mode) { LoadSceneAsync(sceneName, mode); }
         public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
