@@ -145,8 +145,8 @@ public class MapPane : Pane
  		list.Init();
  		list.MoveToEnd();
 
- 		// A pending demo overrides the remembered tier: the tier before it is shown now, and
- 		// ShowFinished later rolls on to the new tier.
+ 		// A pending demo overrides the remembered tier: that tier is shown now, and ShowFinished
+ 		// later plays its roll-in.
  		pendingDemoTier = RaceManager.Instance.GetLowestPendingDemoTier();
 
  		if(pendingDemoTier != null)

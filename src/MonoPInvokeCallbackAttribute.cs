@@ -1,11 +1,10 @@
 using System;
 
-namespace AOT
+namespace AOT;
+
+public sealed class MonoPInvokeCallbackAttribute : Attribute
 {
-	public sealed class MonoPInvokeCallbackAttribute : Attribute
+	public MonoPInvokeCallbackAttribute(Type type)
 	{
-		public MonoPInvokeCallbackAttribute(Type type)
-		{
-		}
 	}
 }
