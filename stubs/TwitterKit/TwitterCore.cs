@@ -1,15 +1,22 @@
-// Stand-in for Twitter Kit's sign-in entry point (TwitterKit.Unity): no network here, so every log-in fails with an ApiError.
+// Stand-in for Twitter Kit's sign-in entry point (TwitterKit.Unity): signs in a guest session at once; with no
+// network, the log-in fails with an ApiError.
 using System;
+using UnityEngine;
 
 namespace TwitterKit.Unity
 {
     public static class TwitterCore
     {
-        internal const string Offline = "Network unavailable: Twitter cannot be reached";
+        internal static ApiError Offline
+        {
+            get { return Application.internetReachability == NetworkReachability.NotReachable ? new ApiError("Network unavailable: Twitter cannot be reached") : null; }
+        }
 
         public static void LogInGuest(Action<TwitterSession> successCallback, Action<ApiError> failureCallback)
         {
-            if (failureCallback != null) failureCallback(new ApiError(Offline));
+            ApiError error = Offline;
+            if (error != null) { if (failureCallback != null) failureCallback(error); }
+            else if (successCallback != null) successCallback(new TwitterSession());
         }
     }
 }

@@ -1,4 +1,5 @@
-// Stand-in for Twitter Kit's signed-in session (TwitterKit.Unity): composing a tweet fails, as there is no network.
+// Stand-in for Twitter Kit's signed-in session (TwitterKit.Unity): composing a tweet posts it at once and hands the
+// new tweet's address to the success callback; with no network, it fails with an ApiError.
 using System;
 
 namespace TwitterKit.Unity
@@ -9,7 +10,9 @@ namespace TwitterKit.Unity
 
         public void ComposeWithTweetCompositionCancelButton(string imageUri, string text, string[] hashtags, Action<string> successCallback, Action<ApiError> failureCallback, Action cancelCallback)
         {
-            if (failureCallback != null) failureCallback(new ApiError(TwitterCore.Offline));
+            ApiError error = TwitterCore.Offline;
+            if (error != null) { if (failureCallback != null) failureCallback(error); }
+            else if (successCallback != null) successCallback("https://twitter.com/i/web/status/" + DateTime.UtcNow.Ticks);
         }
     }
 }

@@ -311,6 +311,24 @@ public class MenuTests
     }
 
     [Fact]
+    public void TweetFromTheFreeFuelPanePaysOneFuelOnceIn12Hours()
+    {
+        MenuControl menu = StartMenu();
+        PlayerPrefs.DeleteKey("PrevTweetTimeTicks");
+        PlayerData.TrySpendingFuel(2, false);
+        int fuel = PlayerData.Fuel;
+        menu.ShowMechanic(MechanicPane.Mode.Fuel);
+        Call(menu.mechanicPane, "FreeFuelAction");
+        menu.mechanicPane.Tweet();
+        Assert.Equal(fuel + 1, (int)PlayerData.Fuel);
+        Assert.Equal("You received 1 fuel refill!", Popups().Single().bodyDisplay.text);
+        Assert.False(SocialMedia.isSharing);
+        menu.mechanicPane.Tweet();
+        Assert.Equal(fuel + 1, (int)PlayerData.Fuel);
+        Clean();
+    }
+
+    [Fact]
     public void PopupsQueueAndAnswerByButtonAndEscape()
     {
         MenuControl menu = StartMenu();

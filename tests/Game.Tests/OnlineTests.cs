@@ -254,7 +254,7 @@ public class OnlineTests
     }
 
     [Fact]
-    public void TwitterFollowPaysOnceTheTweetNeedsTheNetworkAndKeyAndGiftCountsAreKept()
+    public void TwitterFollowPaysOnceAndKeyAndGiftCountsAreKept()
     {
         Boot();
         SocialMedia social = SocialMedia.instance;
@@ -264,11 +264,6 @@ public class OnlineTests
         social.FollowOnTwitter();
         social.FollowOnTwitter();
         Assert.Equal(10, (int)PlayerData.Fuel);
-
-        PlayerPrefs.DeleteKey("PrevTweetTimeTicks");
-        social.TweetForFuel();
-        Assert.Equal(10, (int)PlayerData.Fuel);
-        Assert.Equal(24, social.GetHoursSinceLastTweet());
 
         PlayerPrefs.SetInt("FUEL_CNT", 2);
         SocialMediaRewardChecker.instance.StartCheck();
