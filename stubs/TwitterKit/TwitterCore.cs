@@ -7,16 +7,19 @@ namespace TwitterKit.Unity
 {
     public static class TwitterCore
     {
-        internal static ApiError Offline
+        // Hands the answer to the success callback, or an ApiError to the failure callback when there is no network.
+        internal static void Answer<T>(T result, Action<T> successCallback, Action<ApiError> failureCallback)
         {
-            get { return Application.internetReachability == NetworkReachability.NotReachable ? new ApiError("Network unavailable: Twitter cannot be reached") : null; }
+            if (Application.internetReachability == NetworkReachability.NotReachable)
+            {
+                if (failureCallback != null) failureCallback(new ApiError("Network unavailable: Twitter cannot be reached"));
+            }
+            else if (successCallback != null) successCallback(result);
         }
 
         public static void LogInGuest(Action<TwitterSession> successCallback, Action<ApiError> failureCallback)
         {
-            ApiError error = Offline;
-            if (error != null) { if (failureCallback != null) failureCallback(error); }
-            else if (successCallback != null) successCallback(new TwitterSession());
+            Answer(new TwitterSession(), successCallback, failureCallback);
         }
     }
 }

@@ -10,9 +10,7 @@ namespace TwitterKit.Unity
 
         public void ComposeWithTweetCompositionCancelButton(string imageUri, string text, string[] hashtags, Action<string> successCallback, Action<ApiError> failureCallback, Action cancelCallback)
         {
-            ApiError error = TwitterCore.Offline;
-            if (error != null) { if (failureCallback != null) failureCallback(error); }
-            else if (successCallback != null) successCallback("https://twitter.com/i/web/status/" + DateTime.UtcNow.Ticks);
+            TwitterCore.Answer("https://twitter.com/i/web/status/" + DateTime.UtcNow.Ticks, successCallback, failureCallback);
         }
     }
 }
