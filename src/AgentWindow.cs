@@ -21,6 +21,7 @@ public class AgentWindow : Window, IEscapeBackable
 
 	public void SetText(string labelId, string bodyId, params string[] bodyParams)
 	{
+		labelDisplay.Refresh (labelId);
 		bodyDisplay.Refresh (bodyId, bodyParams);
 	}
 	public void SetButton(string buttonLabelId, System.Action buttonAction)
