@@ -110,7 +110,7 @@ public class CameraLerper : MonoBehaviour {
     void Finish() {
       enabled = false;
       newCam.enabled = false;
-      newCam.fieldOfView = targetCam.fieldOfView;
+      cam.fieldOfView = targetCam.fieldOfView;
       camTransform.rotation = targetCamTransform.rotation;
       camTransform.position = targetCamTransform.position;
       if(onComplete != null)
