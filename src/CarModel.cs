@@ -296,14 +296,20 @@ public class CarModel : MonoBehaviour
             envMaterial.SetTextureScale("_EnvSide", new Vector2(.1f, 1f));
             envMaterial.SetTexture("_Cube", refCubeTex);
 
-            envCarWindowMaterial.SetTexture("_EnvSide", envSideTex);
-            envCarWindowMaterial.SetTextureScale("_EnvSide", new Vector2(.1f, 1f));
-            envCarWindowMaterial.SetTexture("_Cube", refCubeTex);
+            if (envCarWindowMaterial)
+            {
+                envCarWindowMaterial.SetTexture("_EnvSide", envSideTex);
+                envCarWindowMaterial.SetTextureScale("_EnvSide", new Vector2(.1f, 1f));
+                envCarWindowMaterial.SetTexture("_Cube", refCubeTex);
+            }
 
             baseEnvPower = envMaterial.GetFloat("_EnvSidePow");
 
             envMaterial.SetFloat("_EnvSidePow", 0f);
-            envCarWindowMaterial.SetFloat("_EnvSidePow", 0f);
+            if (envCarWindowMaterial)
+            {
+                envCarWindowMaterial.SetFloat("_EnvSidePow", 0f);
+            }
 
             for (int i = 0; i < colorableRenderers.Length; i++)
             {
