@@ -124,10 +124,15 @@ public class CarModelAnimation : MonoBehaviour
             DOTween.To((x) =>
             {
                 carModel.MoveBodyTo(initialY + bodyBobbing.ValueAt(x));
-            }, 0, 1f, bodyBobbing.time).SetLoops(-1, LoopType.Restart);
+            }, 0, 1f, bodyBobbing.time).SetLoops(-1, LoopType.Restart).SetTarget(this);
 
             bobbingEnabled = true;
         }
+    }
+
+    void OnDestroy()
+    {
+        DOTween.Kill(this);
     }
 
     float TotalVal()
