@@ -140,8 +140,14 @@ public class CarPreviewGenerator : MonoBehaviour
     {
         if (currRequest != null && currRequest.renderTexture)
         {
+            if (cam.targetTexture == currRequest.renderTexture)
+            {
+                cam.targetTexture = null;
+            }
             currRequest.renderTexture.Release();
             currRequest.renderTexture.DiscardContents();
+            Destroy(currRequest.renderTexture);
+            currRequest.renderTexture = null;
         }
 
         if (model)
