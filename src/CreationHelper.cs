@@ -53,7 +53,8 @@ public static class CreationHelper
     public static T SpawnLocal<T>(string prefabPath, Transform anchor, Vector3 pos = new Vector3())
         where T : Component
     {
-        return SpawnLocal(prefabPath, anchor, pos).GetComponent<T>();
+        GameObject gameObject = SpawnLocal(prefabPath, anchor, pos);
+        return gameObject ? gameObject.GetComponent<T>() : null;
     }
     #endregion
 
