@@ -191,7 +191,7 @@ public class DailyManager : MonoBehaviour
         // Skipping a day (ClearedDay 1 while today is index 3) or finishing every day with the
         // cooldown over restarts the chain. Otherwise today's entry is opened if it is still
         // Inactive.
-        if (currentDay > ClearedDay + 1 || (AreAllWon() && CooldownSeconds <= 0))
+        if (currentDay > ClearedDay + 1 || currentDay >= GetMaxStep() || (AreAllWon() && CooldownSeconds <= 0))
             Reset();
         else if (currentDay < GetMaxStep() && states[currentDay] == DailyState.Inactive)
         {
