@@ -16,7 +16,7 @@ public class HorizontalItemSpacer : MonoBehaviour
         
         for (int i = 0; i < items.Length; i++)
         {
-            items[i].SetLocalPositionX(minX + ((range/(items.Length-1))*i));
+            items[i].SetLocalPositionX(minX + ((range/Mathf.Max(1, items.Length-1))*i));
         }
     }
 }
