@@ -98,7 +98,7 @@ namespace MIVEFEN.PlayFabPhotonPlugin
             {
                 Error _OnFail = (Error)objects[1];
                 if (_OnFail != null)
-                    _OnFail(ErrorType.PlayFab, msg);
+                    _OnFail(errorType, msg);
             }
         }
 
