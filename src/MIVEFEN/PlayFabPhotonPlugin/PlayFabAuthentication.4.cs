@@ -460,7 +460,7 @@ namespace MIVEFEN.PlayFabPhotonPlugin
                 }
                 else
                 {
-                    var OnFail = (LinkFacebookPokerError)customData[1];
+                    var OnFail = (LinkFacebookError)customData[1];
                     if (OnFail != null)
                     {
                         OnFail(ErrorType.PlayFab, obj.ErrorMessage, null);
@@ -490,7 +490,7 @@ namespace MIVEFEN.PlayFabPhotonPlugin
 			var customData = obj.CustomData as object[];
             if (customData != null && customData.Length == 4)
             {
-                var OnFail = (LinkFacebookPokerError)customData[1];
+                var OnFail = (LinkFacebookError)customData[1];
                 if (OnFail != null)
                 {
                     OnFail(ErrorType.Other, "Unlink facebook fail", null);
@@ -523,7 +523,7 @@ namespace MIVEFEN.PlayFabPhotonPlugin
 			var customData = obj.CustomData as object[];
 			if (customData != null && customData.Length == 3)
 			{
-				var OnFail = (LinkFacebookPokerError)customData[1];
+				var OnFail = (LinkFacebookError)customData[1];
 				if (OnFail != null)
 				{
 					OnFail(ErrorType.Other, "Login with facebook fail", null);
