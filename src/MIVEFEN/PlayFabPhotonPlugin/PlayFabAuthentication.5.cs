@@ -251,7 +251,7 @@ namespace MIVEFEN.PlayFabPhotonPlugin
         private static void LoginWithCustomIDForFacebookLinkFail(PlayFab.PlayFabError obj)
         {
             Log("LoginWithCustomIDForFacebookLinkFail - " + obj.Error.ToString() + (string.IsNullOrEmpty(obj.ErrorMessage) ? string.Empty : ", " + obj.ErrorMessage));
-            object[] cData = (object[])obj.CustomData;
+            object[] cData = (object[])((PlayFab.ClientModels.LoginResult)obj.CustomData).CustomData;
             if (cData != null && cData.Length == 4)
             {
                 Error OnFail = (Error)cData[3];
@@ -309,7 +309,7 @@ namespace MIVEFEN.PlayFabPhotonPlugin
                 Dictionary<string, object> parameters = new Dictionary<string, object>();
                 parameters.Add("PlayFabId", playfabId);
                 parameters.Add("Keys", keys);
-                PlayFabHelper.ExecuteCloudScript(functionName, parameters, OverrideFacebookSuccess, OverrideFacebookFail, cData[1]);
+                PlayFabHelper.ExecuteCloudScript(functionName, parameters, OverrideFacebookSuccess, OverrideFacebookFail, cData);
             }
         }
 
@@ -330,7 +330,7 @@ namespace MIVEFEN.PlayFabPhotonPlugin
         private static void OverrideFacebookSuccess(object value, object customData)
         {
             Log("OverrideFacebookSuccess");
-            EmptyResult OnSuccess = (EmptyResult)customData;
+            EmptyResult OnSuccess = (EmptyResult)((object[])customData)[1];
             if (OnSuccess != null)
             {
                 OnSuccess();
@@ -340,10 +340,10 @@ namespace MIVEFEN.PlayFabPhotonPlugin
         private static void OverrideFacebookFail(ErrorType errorType, string msg, object customData)
         {
             Log("OverrideFacebookFail - " + errorType.ToString() + (string.IsNullOrEmpty(msg) ? string.Empty : ", " + msg));
-            EmptyResult OnSuccess = (EmptyResult)customData;
-            if (OnSuccess != null)
+            Error OnFail = (Error)((object[])customData)[2];
+            if (OnFail != null)
             {
-                OnSuccess();
+                OnFail(errorType, msg);
             }
         }
 
