@@ -135,11 +135,11 @@ namespace MIVEFEN.PlayFabPhotonPlugin
             object[] customDatas = (object[])loginResultObj.CustomData;
             if (customDatas != null && customDatas.Length == 3)
             {
-                LinkFacebookPokerError OnFailUnityAction = ((LinkFacebookPokerError)customDatas[2]);
+                Error OnFailUnityAction = ((Error)customDatas[2]);
                 if (OnFailUnityAction != null)
                 {
                     loggedIn = false;
-                    OnFailUnityAction(ErrorType.LogOut, "Set session ticket fail", null);
+                    OnFailUnityAction(ErrorType.LogOut, "Set session ticket fail");
                 }
             }
         }
@@ -154,7 +154,7 @@ namespace MIVEFEN.PlayFabPhotonPlugin
                 string playFabId = (string)customDatas[2];
                 Dictionary<string, object> param = new Dictionary<string, object>();
                 param.Add("PlayFabId", playFabId);
-                PlayFabHelper.ExecuteCloudScript("OverrideFacebook", param, OverrideFacebookInPokerSuccess, OverrideFacebookInPokerFail, customDatas[0]);
+                PlayFabHelper.ExecuteCloudScript("OverrideFacebook", param, OverrideFacebookInPokerSuccess, OverrideFacebookInPokerFail, customDatas);
             }
         }
 
@@ -177,7 +177,7 @@ namespace MIVEFEN.PlayFabPhotonPlugin
         {
             Log("OverrideFacebookSuccess");
 
-            EmptyResult onSuccessUnityAction = ((EmptyResult)customData);
+            EmptyResult onSuccessUnityAction = ((EmptyResult)((object[])customData)[0]);
             if (onSuccessUnityAction != null)
                 onSuccessUnityAction();
         }
@@ -186,9 +186,9 @@ namespace MIVEFEN.PlayFabPhotonPlugin
         {
             Log("OverrideFacebookFail - " + errorType.ToString() + (string.IsNullOrEmpty(msg) ? string.Empty : ", " + msg));
 
-            EmptyResult onFailUnityAction = ((EmptyResult)customData);
+            Error onFailUnityAction = ((Error)((object[])customData)[1]);
             if (onFailUnityAction != null)
-                onFailUnityAction();
+                onFailUnityAction(errorType, msg);
         }
         #endregion
 
