@@ -334,7 +334,7 @@ namespace MIVEFEN.PlayFabPhotonPlugin
                     {
                         LogStatement log = result.Logs[i];
 
-                        if (log.Level == "Error" && log.Data.GetType() == typeof(JsonObject))
+                        if (log.Level == "Error" && log.Data != null && log.Data.GetType() == typeof(JsonObject))
                         {
                             JsonObject data = (JsonObject)log.Data;
                             if (data.Keys.Contains("apiError") && data["apiError"].GetType() == typeof(JsonObject))
@@ -400,6 +400,10 @@ namespace MIVEFEN.PlayFabPhotonPlugin
                     fullHourTimeDiffernce = new TimeSpan(ts.Hours + 1, 0, 0);
                 else if (ts.Minutes >= 15)
                     fullHourTimeDiffernce = new TimeSpan(ts.Hours, 30, 0);
+                else if (ts.Minutes <= -45)
+                    fullHourTimeDiffernce = new TimeSpan(ts.Hours - 1, 0, 0);
+                else if (ts.Minutes <= -15)
+                    fullHourTimeDiffernce = new TimeSpan(ts.Hours, -30, 0);
                 else
                     fullHourTimeDiffernce = new TimeSpan(ts.Hours, 0, 0);
 
@@ -500,6 +504,8 @@ namespace MIVEFEN.PlayFabPhotonPlugin
                     data = string.Empty
                 };
             }
+
+            www.Dispose();
 
             if (onResult != null)
                 onResult(res, customData);
