@@ -333,7 +333,7 @@ namespace MIVEFEN.PlayFabPhotonPlugin
                 var tier = (int)parameters[1];
                 var playfabId = (string)parameters[2];
 
-                UpdateScoreAgain(new ScoreData() { score = score, tier = tier }, playfabId);
+                PlayFabHelper.PlayFabController.StartCoroutine(UpdateScoreAfterTime(new ScoreData() { score = score, tier = tier }, playfabId, 3.0f));
             }
         }
         #endregion
@@ -475,7 +475,7 @@ namespace MIVEFEN.PlayFabPhotonPlugin
                 var gameData = (GameData)parameters[0];
                 var playfabId = (string)parameters[1];
 
-                UpdatePowerAgain(gameData, playfabId);
+                PlayFabHelper.PlayFabController.StartCoroutine(UpdatePowerAfterTime(gameData, playfabId, 3.0f));
             }
         }
         #endregion
@@ -922,6 +922,10 @@ namespace MIVEFEN.PlayFabPhotonPlugin
                                         Value = value
                                     },
                                     new ArchivePlayerComparer());
+                                if (index < 0)
+                                {
+                                    index = ~index;
+                                }
 
                                 if (archivePlayers.Value.players.Length - 3 > index)
                                 {
@@ -977,6 +981,7 @@ namespace MIVEFEN.PlayFabPhotonPlugin
                         }
                     }
                 }
+                www.Dispose();
             }
             else
             {
