@@ -253,9 +253,9 @@ namespace MIVEFEN.Rater.Controller
                 return RaterShowResult.IsNotEnabled;
             if (trigger != raterTrigger)
                 return RaterShowResult.InactiveTrigger;
-            if (alreadyRated())
+            if (alreadyRated != null && alreadyRated())
                 return RaterShowResult.AlreadyRated;
-            if (skippedTooMuchTimes())
+            if (skippedTooMuchTimes != null && skippedTooMuchTimes())
                 return RaterShowResult.SkippedTooManyTimes;
             if (isRaterWindowReady != null && !isRaterWindowReady())
                 return RaterShowResult.WindowNotReady;
