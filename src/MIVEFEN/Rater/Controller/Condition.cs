@@ -39,13 +39,13 @@ namespace MIVEFEN.Rater.Controller
                     conditionEvaluator = () => gameValueGetter().CompareTo(targetValueGetter()) != 0;
                     break;
                 case ConditionOperator.LessThan:
-                    conditionEvaluator = () => gameValueGetter().CompareTo(targetValueGetter()) == -1;
+                    conditionEvaluator = () => gameValueGetter().CompareTo(targetValueGetter()) < 0;
                     break;
                 case ConditionOperator.LEqualThan:
                     conditionEvaluator = () => gameValueGetter().CompareTo(targetValueGetter()) <= 0;
                     break;
                 case ConditionOperator.GreaterThan:
-                    conditionEvaluator = () => gameValueGetter().CompareTo(targetValueGetter()) == 1;
+                    conditionEvaluator = () => gameValueGetter().CompareTo(targetValueGetter()) > 0;
                     break;
                 case ConditionOperator.GEqualThan:
                     conditionEvaluator = () => gameValueGetter().CompareTo(targetValueGetter()) >= 0;
