@@ -38,7 +38,7 @@ namespace MIVEFEN.Rater.Controller
                     yield return new WaitForSeconds(0.1f);
                 }
 
-                if (waitTime < 0)
+                if (!request.isDone)
                 {
                     Error("TimeOutError");
                     onFailure("Timed out");
