@@ -166,8 +166,6 @@ public class MainPane : Pane
         {
             if (!isShowingSaveConflict)
             {
-                isShowingSaveConflict = true;
-
                 Dictionary<string, object> pending_dict = (Dictionary<string, object>)JsonMapper.ToObject<Dictionary<string, object>>(DistributedPrefs.pendingSave);
                 if (pending_dict != null)
                 {
@@ -176,6 +174,8 @@ public class MainPane : Pane
 
                     if (main != null)
                     {
+                        isShowingSaveConflict = true;
+
                         int player_level = 1;
                         if (main.ContainsKey("playerlevel"))
                         {
@@ -189,12 +189,12 @@ public class MainPane : Pane
                         }
 
                         Popup popup = PopupManager.GetCleanPopup();
-                        popup.Init(() => { DistributedPrefs.ClearSaveConflict(); DistributedPrefs.Save(); });
+                        popup.Init(() => { isShowingSaveConflict = false; DistributedPrefs.ClearSaveConflict(); DistributedPrefs.Save(); });
                         popup.HideLabel();
                         popup.SetBodyExplicit("We have detected a stored level " + player_level + " save with " + race_count + " races. Do you want to load this save? Note: your current progress on this device will be overwritten");
                         popup.SetButtons(new PopupButtonParams[]
                             {
-                                new PopupButtonParams(PopupButton.Variant.Grey, () => { DistributedPrefs.ClearSaveConflict(); DistributedPrefs.Save(); }, true, "popup_no"),
+                                new PopupButtonParams(PopupButton.Variant.Grey, () => { isShowingSaveConflict = false; DistributedPrefs.ClearSaveConflict(); DistributedPrefs.Save(); }, true, "popup_no"),
                                 new PopupButtonParams(PopupButton.Variant.Orange, OverwriteCurrentSave, true, "popup_yes"),
                             });
                     }
