@@ -251,11 +251,14 @@ public class MapTier : MonoBehaviour
 		SetLocked(lockTier);
 		
 		//daily
-		MapItem dailyItem = items[MapItem.Type.RaceDaily];
-		dailyItem.SetClickable(true);
-		// Daily stays clickable during its cooldown and is only grayed; tapping it still leads
-		// MapPane to the daily pane.
-		dailyItem.SetGrayedOut(!DailyManager.Instance.CanRace());
+		MapItem dailyItem;
+		if(items.TryGetValue(MapItem.Type.RaceDaily, out dailyItem))
+		{
+			dailyItem.SetClickable(true);
+			// Daily stays clickable during its cooldown and is only grayed; tapping it still leads
+			// MapPane to the daily pane.
+			dailyItem.SetGrayedOut(!DailyManager.Instance.CanRace());
+		}
 
 		//modified
 		bool debug = RaceManager.Instance.debugUnlockRaces;
@@ -263,9 +266,9 @@ public class MapTier : MonoBehaviour
 		// && binds tighter than ||, so the debug flag alone unlocks modified; otherwise modified
 		// must be unlocked globally and this tier's boss completed.
 		bool modUnlocked =  debug || RaceManager.Instance.IsModifiedUnlocked() && tierData.bossRaceGroup != null && tierData.bossRaceGroup.IsCompleted();
-		items[MapItem.Type.RaceModified].SetActive(modUnlocked);
+		if(items.ContainsKey(MapItem.Type.RaceModified)) items[MapItem.Type.RaceModified].SetActive(modUnlocked);
 
-		if(modUnlocked)
+		if(modUnlocked && items.ContainsKey(MapItem.Type.RaceModified))
 		{
 			// Only evaluated when visible, since modifiedGroup is read here.
 			items[MapItem.Type.RaceModified].SetClickable(tierData.modifiedGroup.CanRace());
@@ -273,21 +276,21 @@ public class MapTier : MonoBehaviour
 
 		//limited
 		bool limUnlocked = debug ||  RaceManager.Instance.IsLimitedUnlocked();
-		items[MapItem.Type.RaceLimited].SetActive(limUnlocked);
+		if(items.ContainsKey(MapItem.Type.RaceLimited)) items[MapItem.Type.RaceLimited].SetActive(limUnlocked);
 
 		//zones
-		items[MapItem.Type.RaceZone].Refresh();
+		if(items.ContainsKey(MapItem.Type.RaceZone)) items[MapItem.Type.RaceZone].Refresh();
 
 		//master
 		bool masterUnlocked = RaceManager.Instance.UnlockedTier > 5;
 		// Same UnlockedTier above 5 rule as MapPane.SelectFirstRace, which prefers master in that
 		// case.
-		items[MapItem.Type.RaceMaster].SetActive(masterUnlocked);
+		if(items.ContainsKey(MapItem.Type.RaceMaster)) items[MapItem.Type.RaceMaster].SetActive(masterUnlocked);
 
 		if(masterUnlocked)
 		{
 			//master race takes the place of the boss race
-			items[MapItem.Type.RaceBoss].SetActive(false);
+			if(items.ContainsKey(MapItem.Type.RaceBoss)) items[MapItem.Type.RaceBoss].SetActive(false);
 		}
 
 		//versus
