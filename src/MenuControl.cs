@@ -201,7 +201,9 @@ public class MenuControl : MonoBehaviour, IEscapeBackable {
 				string carId = CarManager.Instance.CurrentPlayerCarId;
 				resultsPane.isPlayerBest =
 					ProfileData.RaceCompleted(race.raceData.distance, race.playerResult.timeMillis, race.raceData.Tier, carId);
-				ProfileData.RaceWonWithCar(carId);
+				if (race.HasPlayerWon()) {
+					ProfileData.RaceWonWithCar(carId);
+				}
             }
 			PlayerData.AddReward(totalReward, false);
 			if(race.RaceVariant == RaceVariant.Versus && totalReward.VersusCurrency > 0) {
@@ -259,7 +261,9 @@ public class MenuControl : MonoBehaviour, IEscapeBackable {
 		Pane oldPane = paneStack.Peek();
 		Pane paneToPush = null;
 		if (forceNextPane != null) {
-			paneStack.Push(panes[forceNextPane.Value]);
+			if (canBackToPrevious) {
+				paneStack.Push(panes[forceNextPane.Value]);
+			}
 			paneToPush = panes[forceNextPane.Value];
 			paneToShow = forceNextPane.Value;
 			forceNextPane = null;
