@@ -41,7 +41,7 @@ public class MultiplayerOpponentBox : MonoBehaviour
         
         if (isLoader)
         {
-            SetTextProperty(carName, CarManager.Instance.GetCar(racer.carId).displayName);
+            SetTextProperty(carName, racer != null ? CarManager.Instance.GetCar(racer.carId).displayName : null);
             if (Race.current.RaceVariant == RaceVariant.Influence)
             {
                 var group = RaceManager.Instance.GetTierData(Race.current.raceData.Tier).influenceRaceGroup;
