@@ -111,7 +111,7 @@ public class MultiplayerPlayerData
             listToCheck = usedPlayers;
         }
         
-        return listToCheck.FindIndex(s => s.userId == userId) > 0;
+        return listToCheck.FindIndex(s => s.userId == userId) >= 0;
     }
 
     private static void SaveCurrentPlayerData(LeaderboardID leaderboardId, GameServicesScore score)
