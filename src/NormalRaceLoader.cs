@@ -39,6 +39,7 @@ public class NormalRaceLoader : RaceLoader
             if (MultiplayerController.RaceWasRestarted)
             {
                 descriptionDisplay.Refresh("multiplayer_restart");
+                descriptionDisplay.gameObject.SetActive(true);
                 MultiplayerController.RaceWasRestarted = false;
             }
         }
