@@ -58,13 +58,13 @@ public class OnScreenKeyboardField : MonoBehaviour
 
         TrimInputAndDisplay();
 
-        if (!tsk.active || tsk.wasCanceled)
-        {
-            ToggleKeyboard(false);
-        }
-        else if (tsk.done)
+        if (tsk.done && !tsk.wasCanceled)
         {
             InputDone();
+        }
+        if (tsk != null && (!tsk.active || tsk.wasCanceled))
+        {
+            ToggleKeyboard(false);
         }
     }
 
