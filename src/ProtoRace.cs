@@ -144,13 +144,13 @@ public class ProtoRace : MonoBehaviour
 			}
 			if(GUIGrid.Button(1, 0, "Play 1 frame")){
 				simRace.Tick();
-				autoRaceTime = simRace.totalTime;
+				autoRaceTime = FInt.ZeroF;
 			}
 			if(GUIGrid.Button(2, 0, "Play 10 frames")){
 				for(int i = 0; i < 10; ++i){
 					simRace.Tick();
 				}
-				autoRaceTime = simRace.totalTime;
+				autoRaceTime = FInt.ZeroF;
 			}
 		}else{
 			if(GUIGrid.Button(0, 0, "Start")){
