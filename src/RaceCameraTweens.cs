@@ -82,9 +82,10 @@ public class RaceCameraTweens : MonoBehaviour
 		public void StartAnim(float time, AnimationCurve curve, float factor = 1f)
 		{
 			var valData = new ValPair { factor = factor };
+			valData.Setup(RemoveCompleted);
 			vals.Add(valData);
 
-			DOTween.To(valData.Anim, 0f, 1f, time).SetEase(curve).SetUpdate(UpdateType.Late);
+			DOTween.To(valData.Anim, 0f, 1f, time).SetEase(curve).SetUpdate(UpdateType.Late).OnComplete(valData.Completed);
 		}
 
 		public void Tick()
