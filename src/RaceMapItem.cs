@@ -43,6 +43,7 @@ public class RaceMapItem : MapItem
             {
                 if(t != pic.transform)
                 {
+                    t.gameObject.SetActive(false);
                     Destroy(t.gameObject);
                 }
             }
