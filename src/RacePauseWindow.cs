@@ -22,6 +22,8 @@ public class RacePauseWindow : MonoBehaviour
     public Transform restartButton;
     public Transform resumeButton;
 
+    private bool fuelLayoutApplied;
+
     private void Start()
     {
         PlayerData.FuelTankExtendedEvent += FuelTankExtended;
@@ -39,8 +41,9 @@ public class RacePauseWindow : MonoBehaviour
 
     private void Refresh()
     {
-        if (PlayerData.FuelTankExtension)
+        if (PlayerData.FuelTankExtension && !fuelLayoutApplied)
         {
+            fuelLayoutApplied = true;
             extendButton.SetActive(false);
 
             Vector3 freeFuelButton = freeFuelbutton.transform.localPosition;
