@@ -377,6 +377,9 @@ public partial class RaceUI : MonoBehaviour, IEscapeBackable {
 
     private void OnDestroy() {
         EscapeButtonHandler.Deregister(this);
+        if (flashTween != null) {
+            flashTween.Kill();
+        }
     }
 
     private void SkipIntroAction() {
@@ -476,7 +479,7 @@ public partial class RaceUI : MonoBehaviour, IEscapeBackable {
         tutorialElements.tooFast.SetActive(false);
         tutorialElements.tooFastTap.SetActive(false);
         gearUp.pressable = true;
-        pauseButton.SetActive(true);
+        pauseButton.SetActive(Race.current.RaceVariant != RaceVariant.Tutorial && !control.IsOldMultiplayerRace());
     }
 
     private void TutorialLateNoticeShow() {
