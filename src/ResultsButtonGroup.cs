@@ -89,7 +89,7 @@ public class ResultsButtonGroup : MonoBehaviour
         {
             if (!playerWon)
             {
-                if ((float) playerMillis / (float) opponentMillis > 0.95f || didPlayerUpgrade)
+                if ((float) opponentMillis / (float) playerMillis > 0.95f || didPlayerUpgrade)
                 {
                     if (variant != RaceVariant.Daily)
                     {
