@@ -194,6 +194,8 @@ public class ResultsCarAnim : MonoBehaviour
         
         if (opponentCarModel)
             Destroy (opponentCarModel.gameObject);
+
+        currentAnims.Clear ();
     }
 
     public void SetActive (bool active)
