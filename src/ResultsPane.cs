@@ -158,7 +158,7 @@ public class ResultsPane : Pane {
 		}
 
 		versusLabel.SetActive(race.raceData.Variant == RaceVariant.Versus);
-		versusLabel.transform.parent = opponentDisplay.transform;
+		versusLabel.transform.parent = (race.raceData.Variant == RaceVariant.Versus ? versusOpponentDisplay : opponentDisplay).transform;
 
 		this.Invoke(ShowBest, currentTimingGroup.showBestDelay);
 		this.Invoke(AllAnimationsFinished, currentTimingGroup.totalAnimationTime);
@@ -403,6 +403,7 @@ public class ResultsPane : Pane {
 		if(!topBarRefreshed)
 			RefreshTopBarVals();
 		skipCollider.SetActive(false);
+		MenuControl.InputSuppressed = false;
 	}
 
 	void RestartAction() {
