@@ -60,6 +60,7 @@ public class STouchSCamController : MonoBehaviour {
 		if ( !enable && touchedObject != null ) {
 			touchedObject.OnTouchUp();
 			touchedObject = null;
+			isTouched = false;
 		}
 	}
 
