@@ -718,7 +718,7 @@ public class SocialMedia : MonoBehaviour
 		string savedDataForRequest = PlayerPrefs.GetString(playerListRequestKey, string.Empty);
 		if (savedDataForRequest.Contains(playerId))
 		{
-			savedDataForRequest = savedDataForRequest.Replace(playerId+"|", string.Empty);
+			savedDataForRequest = string.Concat(savedDataForRequest.Split('|').Where(id => !string.IsNullOrEmpty(id) && id != playerId).Select(id => id + "|").ToArray());
 		}
 		PlayerPrefs.SetString(playerListRequestKey, savedDataForRequest);
 		PlayerPrefs.Save();
