@@ -343,7 +343,7 @@ public class SocialRewardsPane: Pane {
 			}
 
 			if(allChecked) {
-				checkAllFuel.SetActive(true);
+				(returnAskRequestsWindow.activeSelf ? checkAllAskFuel : checkAllFuel).SetActive(true);
 			}
 		}
 		else {
@@ -355,7 +355,7 @@ public class SocialRewardsPane: Pane {
 			}
 
 			if(allChecked) {
-				checkAllPowerBoost.SetActive(true);
+				(returnAskRequestsWindow.activeSelf ? checkAllAskPowerBoost : checkAllPowerBoost).SetActive(true);
 			}
 		}
 	}
