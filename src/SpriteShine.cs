@@ -7,8 +7,14 @@ public class SpriteShine: MonoBehaviour {
 	public float time = 1f;
 	public float interval = 5f;
 
+	Sequence shineSequence;
+
 	void Start() {
-		DOTween.Sequence().Append(DOTween.To(Shine, 0, 1, time).SetDelay(interval)).SetLoops(-1, LoopType.Restart);
+		shineSequence = DOTween.Sequence().Append(DOTween.To(Shine, 0, 1, time).SetDelay(interval)).SetLoops(-1, LoopType.Restart);
+	}
+
+	void OnDestroy() {
+		if (shineSequence != null) shineSequence.Kill();
 	}
 
 	void Shine(float progress) {
