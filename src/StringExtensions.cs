@@ -64,6 +64,7 @@ public static class StringExtensions {
 			else
 			{
 				stringBuilder.Insert(startIndex + fitLength - 1, "-\n");
+				length = stringBuilder.Length;
 
 				startIndex += fitLength;
 			}
