@@ -80,7 +80,7 @@ public class TextMeshBox : MonoBehaviour
             // testerWidth is not negative, and the character before it is dropped too. With
             // fitInWidth 10 and characters 3 wide, the loop breaks at i = 3 with a width of 12, i
             // becomes 2, and two characters plus the dots remain.
-            if (checkWidth + testerWidth > fitInWidth)
+            if (i > 0 && checkWidth + testerWidth > fitInWidth)
                 i--;
 
             display.text = fullText.Substring(0, i) + "...";
