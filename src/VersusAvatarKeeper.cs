@@ -56,6 +56,11 @@ public class VersusAvatarKeeper : MonoBehaviour
         {
             return;
         }
+        if ((bool)versusAvatar.texture)
+        {
+            UnityEngine.Object.Destroy(avatarTexture);
+            return;
+        }
         avatarTexture.name = "avtex_" + id;
         versusAvatar.texture = avatarTexture;
         foreach (IVersusAvatarFetcher fetcher in versusAvatar.fetchers)
@@ -101,19 +106,21 @@ public class VersusAvatarKeeper : MonoBehaviour
 
     private IEnumerator FetchImageAtUrl(string url, Action<Texture2D> completionHandler)
     {
-        var www = new WWW(url);
-        yield return www;
+        using (var www = new WWW(url))
+        {
+            yield return www;
 
-        if (!string.IsNullOrEmpty(www.error))
-        {
-            if (completionHandler != null)
+            if (!string.IsNullOrEmpty(www.error))
             {
-                completionHandler(null);
+                if (completionHandler != null)
+                {
+                    completionHandler(null);
+                }
             }
-        }
-        else if (completionHandler != null)
-        {
-            completionHandler(www.texture);
+            else if (completionHandler != null)
+            {
+                completionHandler(www.texture);
+            }
         }
     }
 
