@@ -77,6 +77,7 @@ public class VersusKillswitchFetcher : MonoBehaviour
                 KillswitchDownloadFailed("Cant parse: " + ex.Message + "\n(" + req.text + ")");
             }
         }
+        req.Dispose();
         isWorking = false;
     }
 
