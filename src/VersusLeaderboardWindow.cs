@@ -241,11 +241,16 @@ public class VersusLeaderboardWindow : Window
 
     private void PlayersReceived(Timeframe timeframe, int requestedTier, bool success, List<VersusLeaderboardPlayer> players)
     {
+        if (!isWaitingForPlayers || timeframe != currentTimeframe || requestedTier != tier)
+        {
+            return;
+        }
         if (!success)
         {
+            StopWaitingForPlayers();
             parent.GettingLeaderboardPlayersFailed();
         }
-        else if (isWaitingForPlayers && timeframe == currentTimeframe && requestedTier == tier)
+        else
         {
             StopWaitingForPlayers();
             this.players = players;
