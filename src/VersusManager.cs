@@ -590,6 +590,8 @@ public class VersusManager : MonoSingleton<VersusManager>
 
         if (searchCondition == null)
         {
+            searchingForReplays = false;
+
             if (completionCallback != null)
                 completionCallback();
 
