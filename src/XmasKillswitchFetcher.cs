@@ -83,6 +83,8 @@ public class XmasKillswitchFetcher : MonoBehaviour
                     KillswitchDownloadFailed("Cant parse: " + ex.Message + "\n(" + req.text + ")");
                 }
             }
+
+            req.Dispose();
         }
 
         isWorking = false;
