@@ -1,4 +1,5 @@
 using System.Diagnostics;
+using System.Reflection;
 using Billing;
 using MIVEFEN.Localization;
 using UnityEngine;
@@ -409,6 +410,15 @@ public class EconomyTests
         Assert.Equal(DailyTaskStatus.RewardCollected, customize.status);
 
         DailyManager daily = DailyManager.Instance;
+        // Losing the last day's race, then the next day coming while the game is open, starts the chain anew.
+        daily.DebugSetDay(daily.GetMaxStep() - 1);
+        daily.RaceFinished(false);
+        FieldInfo start = typeof(DailyManager).GetField("dailyChainStartDate", BindingFlags.Instance | BindingFlags.NonPublic);
+        start.SetValue(daily, ((DateTime)start.GetValue(daily)).AddDays(-1));
+        typeof(DailyManager).GetMethod("Refresh", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(daily, null);
+        Assert.Equal(0, daily.CurrentRaceIndex);
+        Assert.Same(daily.races[0], daily.GetCurrentRace());
+
         int day = daily.CurrentRaceIndex;
         daily.RaceFinished(false);
         Assert.False(daily.CanRace());

@@ -260,7 +260,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void WonRacePaysOutAndReturnsIntoResultsThenMain()
+    public void WonRacePaysOutAndReturnsIntoResultsThenMainAndALostOneOffersUpgrades()
     {
         TestGame.Start();
         RaceData data = RaceManager.Instance.GetTierData(1).zoneRaceGroup.GetCurrentRace();
@@ -286,6 +286,28 @@ public class MenuTests
         Assert.Equal(PaneType.Main, menu.GetCurrentPaneType());
         Assert.Null(Race.current);
         Clean();
+
+        // A race lost by far is no win for the car, and the results offer upgrades rather than a boost.
+        string carId = CarManager.Instance.CurrentPlayerCarId;
+        int wins = ProfileData.GetWinsWithCar(carId);
+        PlayerData.AddFuel(10);
+        Race.SetNew(data, CarManager.Instance.CurrentPlayerCar.GetParams());
+        race = Race.current;
+        race.playerResult.timeMillis = 15000;
+        race.opponentResult.timeMillis = 12000;
+        menu = StartMenu(race, m =>
+        {
+            ResultsCarAnim anim = Field<ResultsCarAnim>(m.resultsPane, "carAnim");
+            anim.opponentWonVariants = new[] { new ResultsCarAnim.ResultsCarsVariant() };
+            anim.playerBox.AddComponent<Animation>();
+            anim.opponentBox.AddComponent<Animation>();
+        });
+        Assert.Equal(PaneType.Results, menu.GetCurrentPaneType());
+        Assert.Equal(wins, ProfileData.GetWinsWithCar(carId));
+        ResultsButtonGroup buttons = Field<ResultsButtonGroup>(menu.resultsPane, "buttons");
+        Assert.True(buttons.upgradeIcon.activeSelf);
+        Assert.False(buttons.boostIcon.activeSelf);
+        Clean();
     }
 
     [Fact]
@@ -299,6 +321,7 @@ public class MenuTests
         race.opponentResult.timeMillis = 13000;
         race.forfeited = true;
         race.quitToShop = true;
+        System.IO.File.AppendAllText("/tmp/dbg.txt", $"fuel={(int)PlayerData.Fuel} cd={DailyManager.Instance.CooldownSeconds} spc={PromotionManager.Instance.starterPackPromptCounter} active={PromotionManager.Instance.HasStarterPackActive()} pend={PromotionManager.Instance.HasNewStarterPackPending()}\n");
         int games = GameSessionInfo.totalGameCount, step = group.CurrentStep, cash = PlayerData.Cash;
         MenuControl menu = StartMenu(race);
         Assert.Equal(PaneType.Shop, menu.GetCurrentPaneType());
