@@ -166,7 +166,7 @@ public class MainPane : Pane
         {
             if (!isShowingSaveConflict)
             {
-                Dictionary<string, object> pending_dict = (Dictionary<string, object>)JsonMapper.ToObject<Dictionary<string, object>>(DistributedPrefs.pendingSave);
+                Dictionary<string, object> pending_dict = JsonMapper.ToObject<Dictionary<string, object>>(DistributedPrefs.pendingSave);
                 if (pending_dict != null)
                 {
                     // pendingSave is the other device's save store itself, as OverwriteCurrentSave loads it

@@ -219,7 +219,7 @@ public class MenuSprites : MonoBehaviour
 		}
 		text += stage;
 		GameObject gameObject = Resources.Load<GameObject>("Sprites/Upgrades/Prefabs/" + text);
-		if ((bool)gameObject)
+		if (gameObject)
 		{
 			gameObject.name = text;
 		}
@@ -356,7 +356,7 @@ public class MenuSprites : MonoBehaviour
 			text = id + "_small";
 			gameObject = Resources.Load<GameObject>("Sprites/Map/Prefabs/" + text);
 		}
-		if ((bool)gameObject)
+		if (gameObject)
 		{
 			gameObject.name = text;
 		}

@@ -135,7 +135,7 @@ public class MenuTutorialItems : MonoBehaviour
 		Transform[] array = raceCostsSlots;
 		foreach (Transform transform in array)
 		{
-			if ((bool)transform && transform.gameObject.activeInHierarchy)
+			if (transform && transform.gameObject.activeInHierarchy)
 			{
 				raceCosts.transform.SetPositionXY(transform.position);
 			}

@@ -25,7 +25,7 @@ public class MonoSingleton<T> : MonoBehaviour where T : MonoSingleton<T>
 
 	public static void Create()
 	{
-		if ((bool)instance)
+		if (instance)
 		{
 			return;
 		}
@@ -42,7 +42,7 @@ public class MonoSingleton<T> : MonoBehaviour where T : MonoSingleton<T>
 	public static void ConnectInstanceIfExists()
 	{
 		GameObject gameObject = GameObject.Find(GetObjectName());
-		if ((bool)gameObject)
+		if (gameObject)
 		{
 			instance = gameObject.GetComponent<T>();
 		}
@@ -50,7 +50,7 @@ public class MonoSingleton<T> : MonoBehaviour where T : MonoSingleton<T>
 
 	public void SetParent(Transform parent)
 	{
-		if ((bool)instance)
+		if (instance)
 		{
 			instance.transform.parent = parent;
 		}

@@ -6,7 +6,7 @@ public class SceneAudioListener : MonoBehaviour
 	private void Start()
 	{
 		listener = GetComponent<AudioListener>();
-		if ((bool)listener)
+		if (listener)
 		{
 			isEnabled = listener.enabled;
 			base.enabled = true;

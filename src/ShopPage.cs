@@ -13,7 +13,7 @@ public class ShopPage : MonoBehaviour
 		{
 			shopItems[i].Setup(this, itemData[i], roller);
 		}
-		if ((bool)roller)
+		if (roller)
 		{
 			roller.Init();
 			roller.SetOnPageChange(OnPageChange);

@@ -56,7 +56,7 @@ public class StarterPackWindow: Window, IEscapeBackable {
 					" " +
 					currencyPack.amount.ToString("n0", FormatHelper.numberFormatter));
 
-				if((bool)spawnedPic) {
+				if(spawnedPic) {
 					UnityEngine.Object.Destroy(spawnedPic);
 				}
 

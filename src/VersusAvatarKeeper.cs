@@ -31,7 +31,7 @@ public class VersusAvatarKeeper : MonoBehaviour
         {
             versusAvatar.fetchers.Add(fetcher);
         }
-        if ((bool)versusAvatar.texture)
+        if (versusAvatar.texture)
         {
             fetcher.VersusAvatarReceived(versusAvatar.id, versusAvatar.texture);
         }
@@ -56,7 +56,7 @@ public class VersusAvatarKeeper : MonoBehaviour
         {
             return;
         }
-        if ((bool)versusAvatar.texture)
+        if (versusAvatar.texture)
         {
             UnityEngine.Object.Destroy(avatarTexture);
             return;
