@@ -96,9 +96,9 @@ public class RaceCameraTweens : MonoBehaviour
 		public float GetTotalVal()
 		{
 			float sum = 0f;
-			foreach (var thingy in vals)
+			foreach (var valPair in vals)
 			{
-				sum += thingy.val;
+				sum += valPair.val;
 			}
 
 			return sum;
