@@ -43,7 +43,7 @@ public class VersusKillswitchFetcher : MonoBehaviour
     private IEnumerator DownloadKillswitchCoro()
     {
         isWorking = true;
-        string url = (!ParameterManager.Instance.Has("versus_enabled_url")) ? null : ParameterManager.Instance.Get("versus_enabled_url");
+        string url = (!ParameterManager.Instance.Has(ParamsUrlKey)) ? null : ParameterManager.Instance.Get(ParamsUrlKey);
         if (string.IsNullOrEmpty(url))
         {
             KillswitchDownloadFailed("No url");
@@ -127,7 +127,7 @@ public class VersusKillswitchFetcher : MonoBehaviour
 
     private bool? GetSavedValue()
     {
-        int savedInt = PlayerPrefs.GetInt("VersusKillswitch", -1);
+        int savedInt = PlayerPrefs.GetInt(PrefsKey, -1);
         if (savedInt == -1)
         {
             return null;
@@ -138,21 +138,21 @@ public class VersusKillswitchFetcher : MonoBehaviour
     private void SaveValue(bool? val)
     {
         int value = ((!val.HasValue) ? (-1) : ((!val.Value) ? 0 : 1));
-        PlayerPrefs.SetInt("VersusKillswitch", value);
+        PlayerPrefs.SetInt(PrefsKey, value);
     }
 
     private bool? GetProjectNumbersValue()
     {
-        if (ParameterManager.Instance.Has("versus_enabled"))
+        if (ParameterManager.Instance.Has(ParamsKey))
         {
-            return ParameterManager.Instance.GetBool("versus_enabled");
+            return ParameterManager.Instance.GetBool(ParamsKey);
         }
         return null;
     }
 
     private bool? GetExternalPrefsValue()
     {
-        string savedString = SaveManager.Instance.GetString("VersusKillswitch");
+        string savedString = SaveManager.Instance.GetString(PrefsKey);
         if (!string.IsNullOrEmpty(savedString))
         {
             return savedString == "1";
@@ -163,7 +163,7 @@ public class VersusKillswitchFetcher : MonoBehaviour
     private void SaveExternalPrefsValue(bool? val)
     {
         string value = ((!val.HasValue) ? string.Empty : ((!val.Value) ? "0" : "1"));
-        SaveManager.Instance.SetString("VersusKillswitch", value);
+        SaveManager.Instance.SetString(PrefsKey, value);
     }
 
     private string GetTag()
