@@ -251,8 +251,8 @@ public class MapTier : MonoBehaviour
 		SetLocked(lockTier);
 		
 		//daily
-		MapItem dailyItem;
-		if(items.TryGetValue(MapItem.Type.RaceDaily, out dailyItem))
+		RaceMapItem dailyItem = GetRaceItem(MapItem.Type.RaceDaily);
+		if(dailyItem)
 		{
 			dailyItem.SetClickable(true);
 			// Daily stays clickable during its cooldown and is only grayed; tapping it still leads
@@ -266,31 +266,36 @@ public class MapTier : MonoBehaviour
 		// && binds tighter than ||, so the debug flag alone unlocks modified; otherwise modified
 		// must be unlocked globally and this tier's boss completed.
 		bool modUnlocked =  debug || RaceManager.Instance.IsModifiedUnlocked() && tierData.bossRaceGroup != null && tierData.bossRaceGroup.IsCompleted();
-		if(items.ContainsKey(MapItem.Type.RaceModified)) items[MapItem.Type.RaceModified].SetActive(modUnlocked);
+		RaceMapItem modifiedItem = GetRaceItem(MapItem.Type.RaceModified);
+		if(modifiedItem) modifiedItem.SetActive(modUnlocked);
 
-		if(modUnlocked && items.ContainsKey(MapItem.Type.RaceModified))
+		if(modUnlocked && modifiedItem)
 		{
 			// Only evaluated when visible, since modifiedGroup is read here.
-			items[MapItem.Type.RaceModified].SetClickable(tierData.modifiedGroup.CanRace());
+			modifiedItem.SetClickable(tierData.modifiedGroup.CanRace());
 		}
 
 		//limited
 		bool limUnlocked = debug ||  RaceManager.Instance.IsLimitedUnlocked();
-		if(items.ContainsKey(MapItem.Type.RaceLimited)) items[MapItem.Type.RaceLimited].SetActive(limUnlocked);
+		RaceMapItem limitedItem = GetRaceItem(MapItem.Type.RaceLimited);
+		if(limitedItem) limitedItem.SetActive(limUnlocked);
 
 		//zones
-		if(items.ContainsKey(MapItem.Type.RaceZone)) items[MapItem.Type.RaceZone].Refresh();
+		RaceMapItem zoneItem = GetRaceItem(MapItem.Type.RaceZone);
+		if(zoneItem) zoneItem.Refresh();
 
 		//master
 		bool masterUnlocked = RaceManager.Instance.UnlockedTier > 5;
 		// Same UnlockedTier above 5 rule as MapPane.SelectFirstRace, which prefers master in that
 		// case.
-		if(items.ContainsKey(MapItem.Type.RaceMaster)) items[MapItem.Type.RaceMaster].SetActive(masterUnlocked);
+		RaceMapItem masterItem = GetRaceItem(MapItem.Type.RaceMaster);
+		if(masterItem) masterItem.SetActive(masterUnlocked);
 
 		if(masterUnlocked)
 		{
 			//master race takes the place of the boss race
-			if(items.ContainsKey(MapItem.Type.RaceBoss)) items[MapItem.Type.RaceBoss].SetActive(false);
+			RaceMapItem bossItem = GetRaceItem(MapItem.Type.RaceBoss);
+			if(bossItem) bossItem.SetActive(false);
 		}
 
 		//versus
