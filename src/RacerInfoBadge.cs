@@ -106,13 +106,8 @@ public class RacerInfoBadge : MonoBehaviour {
 
         var seq = DOTween.Sequence();
 
-        if (!MultiplayerController.CanUseMultiplayer()) { 
-            seq.Append(tierPic.transform.DOLocalMoveX(tierPicPos.x, animTime).SetDelay(delay).SetEase(Ease.InOutCubic));
-            seq.Join(multiplayerPic.transform.DOLocalMoveX(multiPicPos.x, animTime).SetDelay(delay).SetEase(Ease.InOutCubic));
-        } else {
-            seq.Append(multiplayerPic.transform.DOLocalMoveX(multiPicPos.x, animTime).SetDelay(delay).SetEase(Ease.InOutCubic));
-            seq.Join(tierPic.transform.DOLocalMoveX(tierPicPos.x, animTime).SetDelay(delay).SetEase(Ease.InOutCubic));
-        }
+        seq.Append(tierPic.transform.DOLocalMoveX(tierPicPos.x, animTime).SetDelay(delay).SetEase(Ease.InOutCubic));
+        seq.Join(multiplayerPic.transform.DOLocalMoveX(multiPicPos.x, animTime).SetDelay(delay).SetEase(Ease.InOutCubic));
         seq.Join(mainBar.DOLocalMoveX(mainBarPos.x, animTime).SetEase(Ease.InOutCubic));
         seq.Join(DOTween.To(SetAlpha, 0, 1, animTime));
 
