@@ -245,14 +245,13 @@ public class VersusLeaderboardWindow : Window
         {
             return;
         }
+        StopWaitingForPlayers();
         if (!success)
         {
-            StopWaitingForPlayers();
             parent.GettingLeaderboardPlayersFailed();
         }
         else
         {
-            StopWaitingForPlayers();
             this.players = players;
             Refresh();
         }
