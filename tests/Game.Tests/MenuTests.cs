@@ -271,13 +271,14 @@ public class MenuTests
         int cash = PlayerData.Cash;
         int games = GameSessionInfo.totalGameCount;
         DailyTasksManager.Instance.MarkPaneSeen();
-        MenuControl menu = StartMenu(race, m =>
+        System.Action<MenuControl> resultsArt = m =>
         {
             ResultsCarAnim anim = Field<ResultsCarAnim>(m.resultsPane, "carAnim");
-            anim.playerWonVariants = new[] { new ResultsCarAnim.ResultsCarsVariant() };
+            anim.playerWonVariants = anim.opponentWonVariants = new[] { new ResultsCarAnim.ResultsCarsVariant() };
             anim.playerBox.AddComponent<Animation>();
             anim.opponentBox.AddComponent<Animation>();
-        });
+        };
+        MenuControl menu = StartMenu(race, resultsArt);
         Assert.Equal(PaneType.Results, menu.GetCurrentPaneType());
         Assert.Equal(cash + race.GetTotalReward().Cash, (int)PlayerData.Cash);
         Assert.Equal(games + 1, GameSessionInfo.totalGameCount);
@@ -295,13 +296,7 @@ public class MenuTests
         race = Race.current;
         race.playerResult.timeMillis = 15000;
         race.opponentResult.timeMillis = 12000;
-        menu = StartMenu(race, m =>
-        {
-            ResultsCarAnim anim = Field<ResultsCarAnim>(m.resultsPane, "carAnim");
-            anim.opponentWonVariants = new[] { new ResultsCarAnim.ResultsCarsVariant() };
-            anim.playerBox.AddComponent<Animation>();
-            anim.opponentBox.AddComponent<Animation>();
-        });
+        menu = StartMenu(race, resultsArt);
         Assert.Equal(PaneType.Results, menu.GetCurrentPaneType());
         Assert.Equal(wins, ProfileData.GetWinsWithCar(carId));
         ResultsButtonGroup buttons = Field<ResultsButtonGroup>(menu.resultsPane, "buttons");
