@@ -199,7 +199,7 @@ public class DailyRewardsManager : MonoSingleton<DailyRewardsManager>
 	    LoadNextRewardSet();
 	}
 
-	/// Give the reward specified in the param to the player. Doesn't save anything. Saving is handled in a different spot.
+	/// Give the reward specified in the param to the player. Saves nothing but a car, which CarManager saves. Saving is handled in a different spot.
 	void GiveRewardToPlayer(DailyReward dailyReward)
 	{
         switch (dailyReward.type)
@@ -212,6 +212,9 @@ public class DailyRewardsManager : MonoSingleton<DailyRewardsManager>
                 break;
             case DailyRewardType.CurrencyVersus:
                 PlayerData.AddCurrency(CurrencyType.Versus, dailyReward.amount);
+                break;
+            case DailyRewardType.Car:
+                CarManager.Instance.BuyCar(dailyReward.id, false, 0, true);
                 break;
         }
 	}
