@@ -61,6 +61,18 @@ public class OptionsPane : Pane
             soundIcon.SetSpriteAlpha( 0.4f );
             soundLabel.Refresh("options_sound_off");
         }
+
+        // update the notification icon and caption
+        if ( Options.NotificationsEnabled )
+        {
+            notificationIcon.SetSpriteAlpha( 1f );
+            notificationLabel.Refresh("options_notifications_on");
+        }
+        else
+        {
+            notificationIcon.SetSpriteAlpha( 0.4f );
+            notificationLabel.Refresh("options_notifications_off");
+        }
         
         // update the free fuel button
         if ( freeFuelButton != null )
