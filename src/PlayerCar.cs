@@ -525,7 +525,7 @@ public class PlayerCar {
 
     public void SetCustomPlateText(string text){
         customPlateText = text;
-        Save();
+        Save( true );
     }
 
     /// <summary>
@@ -609,8 +609,8 @@ public class PlayerCar {
     /// <summary>
     /// Reads fields by position, in the order GetSaveString writes them: 0 version (skipped), 1 car
     /// id, 2 owned bit, 3 colour, 4 upgrade statuses, 5 delivery ticks or 0, 6 decal, 7 owned
-    /// decals, 8 decal colour, 9 owned part groups, 10 part group, 11 best times. Fewer than 12
-    /// fields throws an index exception, and a non-numeric number field throws from int.Parse.
+    /// decals, 8 decal colour, 9 owned part groups, 10 part group, 11 best times, 12 plate text.
+    /// Fewer than 12 fields throws an index exception, and a non-numeric number field throws from int.Parse.
     /// </summary>
     private void LoadFromString(string savedCarData, string id = "") {
         if (!string.IsNullOrEmpty(savedCarData)) {
@@ -647,6 +647,9 @@ public class PlayerCar {
 			if (!string.IsNullOrEmpty(strings[11])) {
 				bestTime = new BestTimePair(strings[11]);
 			}
+
+			// Saves made before the plate text was stored end at the best times.
+			customPlateText = strings.Length > 12 ? strings[12] : null;
         }
         else if (!string.IsNullOrEmpty(id)) {
 			// Nothing is saved for this id, so the car is treated as newly owned, with decal "1"
@@ -717,7 +720,8 @@ public class PlayerCar {
         }
         builder.Append(SaveSeparator);
         builder.Append(currentPartGroupId).Append(SaveSeparator);
-		builder.Append (bestTime.ToSaveString ());
+		builder.Append (bestTime.ToSaveString ()).Append(SaveSeparator);
+        builder.Append(customPlateText);
         return builder.ToString();
     }
     /// <summary>
