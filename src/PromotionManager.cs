@@ -236,7 +236,8 @@ public class PromotionManager : MonoBehaviour
 
 	private void ChooseSpecialPromotions()
 	{
-		List<CarData> list = new List<CarData>(CarManager.Instance.GetCars((CarData car) => car.price.HasOnlyCurrency(CurrencyType.Premium) && car.price.PremiumCurrency > PlayerData.PremiumCurrency));
+		// Shuffled before the sort, so cars of one tier come in a random order.
+		List<CarData> list = new List<CarData>(CarManager.Instance.GetCars((CarData car) => car.price.HasOnlyCurrency(CurrencyType.Premium) && car.price.PremiumCurrency > PlayerData.PremiumCurrency).OrderBy((CarData car) => UnityEngine.Random.value));
 		list.Sort((CarData c1, CarData c2) =>
 		{
 			return CompareCarsForSpecialPromos(c1, c2, RaceManager.Instance.ClampedUnlockedTier);
@@ -330,7 +331,7 @@ public class PromotionManager : MonoBehaviour
 		int num = x.tier.CompareTo(y.tier);
 		if (num == 0)
 		{
-			return (UnityEngine.Random.Range(0, 2) != 0) ? 1 : (-1);
+			return 0;
 		}
 		if (x.tier.CompareTo(maxPlayerTier) == 0)
 		{
