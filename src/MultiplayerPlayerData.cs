@@ -96,6 +96,7 @@ public class MultiplayerPlayerData
             } while (WasPlayerUsed(score));
         }
 
+        opp.multiPlayerId = score.userId;
         return opp;
     }
 
