@@ -131,7 +131,7 @@ public class EconomyTests
     }
 
     [Fact]
-    public void CustomisingRepaintsChangesDecalColourAndBuysDecalAndBodyKit()
+    public void CustomisingRepaintsChangesDecalColourBuysDecalAndBodyKitAndKeepsThePlate()
     {
         Fresh();
         int customized = 0;
@@ -161,6 +161,7 @@ public class EconomyTests
             CarManager.Instance.MarkPlayerCarCustomized();
             Assert.Equal(0, (int)PlayerData.Cash);
             Assert.Equal(2, customized);
+            car.SetCustomPlateText("FAST 1");
 
             CarManager.Instance.Load();
             car = CarManager.Instance.CurrentPlayerCar;
@@ -170,6 +171,7 @@ public class EconomyTests
             Assert.True(car.IsDecalOwned(decal.decalId));
             Assert.Equal(kit.id, car.GetCurrentPartGroupId());
             Assert.True(car.IsPartGroupOwned(kit.id));
+            Assert.Equal("FAST 1", car.customPlateText);
         }
         finally
         {
@@ -325,6 +327,8 @@ public class EconomyTests
         Assert.True(car.price.HasCashPrice());
         Assert.Equal(0.15f, promos.GetNormalPromoDiscount(1, 1), 3);
         Assert.Equal(0.25f, promos.GetNormalPromoDiscount(1, 2), 3);
+        // The special promotions' sort needs a car to compare equal to itself.
+        Assert.Equal(0, PromotionManager.CompareCarsForSpecialPromos(car, car, 1));
 
         Dictionary<string, string> save = SaveManager.Instance.GetString("Promos").ParseStringToDictionary();
         string yesterday = DateTime.Now.AddDays(-1).Ticks.ToString();
@@ -386,6 +390,11 @@ public class EconomyTests
         Assert.False(rewards.CanClaimForToday());
         rewards.DebugResetDailyCooldown();
         Assert.True(rewards.CanClaimForToday());
+        // A car on the calendar joins the player's cars.
+        rewards.currentRewards = new[] { first, new DailyReward { type = DailyRewardType.Car, id = "2" }, first };
+        Assert.False(CarManager.Instance.IsCarOwned("2"));
+        rewards.ClaimCurrentReward();
+        Assert.True(CarManager.Instance.IsCarOwned("2"));
         // A claim at 00:30 belongs to the day before the 01:00 reset, so the next opens at 01:00.
         rewards.lastRedeemedDate = DateTime.UtcNow.AddHours(-1).Date.AddMinutes(30);
         Assert.True(rewards.CanClaimForToday());

@@ -150,7 +150,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void PanesPushGoBackAndHardwareBackAskToQuitOnMain()
+    public void PanesPushGoBackOptionsShowNotificationsAndHardwareBackAskToQuitOnMain()
     {
         MenuControl menu = StartMenu();
         Clean();
@@ -161,6 +161,10 @@ public class MenuTests
         Assert.Equal(PaneType.Options, menu.GetCurrentPaneType());
         Assert.True(menu.optionsPane.gameObject.activeSelf);
         Assert.False(menu.mainPane.gameObject.activeSelf);
+        bool notifications = Options.NotificationsEnabled;
+        Call(menu.optionsPane, "NotificationAction");
+        Assert.Equal(notifications ? "Notifications: Off" : "Notifications: On", ((OptionsPane)menu.optionsPane).notificationLabel.Display.text);
+        Call(menu.optionsPane, "NotificationAction");
         menu.ShowShop(CurrencyType.Cash);
         Assert.Equal(PaneType.Shop, menu.GetCurrentPaneType());
         Input.keysDown.Add(KeyCode.Escape);
