@@ -320,7 +320,6 @@ public class MenuTests
         race.opponentResult.timeMillis = 13000;
         race.forfeited = true;
         race.quitToShop = true;
-        System.IO.File.AppendAllText("/tmp/dbg.txt", $"fuel={(int)PlayerData.Fuel} cd={DailyManager.Instance.CooldownSeconds} spc={PromotionManager.Instance.starterPackPromptCounter} active={PromotionManager.Instance.HasStarterPackActive()} pend={PromotionManager.Instance.HasNewStarterPackPending()}\n");
         int games = GameSessionInfo.totalGameCount, step = group.CurrentStep, cash = PlayerData.Cash;
         MenuControl menu = StartMenu(race);
         Assert.Equal(PaneType.Shop, menu.GetCurrentPaneType());
