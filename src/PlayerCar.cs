@@ -610,7 +610,8 @@ public class PlayerCar {
     /// Reads fields by position, in the order GetSaveString writes them: 0 version (skipped), 1 car
     /// id, 2 owned bit, 3 colour, 4 upgrade statuses, 5 delivery ticks or 0, 6 decal, 7 owned
     /// decals, 8 decal colour, 9 owned part groups, 10 part group, 11 best times, 12 plate text.
-    /// Fewer than 12 fields throws an index exception, and a non-numeric number field throws from int.Parse.
+    /// Fewer than 12 fields throws an index exception, and a non-numeric number field throws from
+    /// int.Parse.
     /// </summary>
     private void LoadFromString(string savedCarData, string id = "") {
         if (!string.IsNullOrEmpty(savedCarData)) {
